@@ -1,0 +1,134 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Small home-screen character whose animation is driven by an action code set through
+/// SetActionKbn.
+/// </summary>
+public class HomeChibiCharaManager : ManagerBase
+{
+    private GameObject objBasePos;
+
+    private Vector3 myScale = Vector3.zero;
+
+    private bool isInitialized;
+
+    public int CharaCd;
+
+    public Animator CharacterAnimator;
+
+    private int actionKbn;
+
+    private void Awake()
+    {
+        base.AwakeBase();
+    }
+
+    private void Start()
+    {
+        base.StartBase();
+    }
+
+    /// <summary>
+    /// Parents the character under objBase keeping world position, then pins it to the anchor's
+    /// world position so it sits exactly on the anchor.
+    /// </summary>
+    public void Show(GameObject objBase)
+    {
+        Vector3 pos = new Vector3(objBase.transform.position.x, objBase.transform.position.y, objBase.transform.position.z);
+        base.gameObject.transform.SetParent(objBase.transform, true);
+        base.gameObject.transform.position = pos;
+        objBasePos = objBase;
+        base.gameObject.SetActive(true);
+    }
+
+    public bool IsActive()
+    {
+        return base.gameObject.activeSelf;
+    }
+
+    /// <summary>
+    /// Repeating the current code is ignored, so a running hop is never restarted twice. Unhandled
+    /// codes still record the code and reactivate the anchor but change no animation.
+    /// </summary>
+    public void SetActionKbn(int setActionKbn)
+    {
+        if (actionKbn == setActionKbn)
+        {
+            return;
+        }
+        // The first call captures the prefab scale; every later call restores it, undoing any
+        // scale change made elsewhere.
+        if (!isInitialized)
+        {
+            myScale = new Vector3(base.gameObject.transform.localScale.x, base.gameObject.transform.localScale.y, base.gameObject.transform.localScale.z);
+            isInitialized = true;
+        }
+        base.gameObject.transform.localScale = new Vector3(myScale.x, myScale.y, myScale.z);
+        actionKbn = setActionKbn;
+        // Every code shows the anchor again; only code 4 hides it, so leaving 4 always brings the
+        // character back.
+        objBasePos.SetActive(true);
+        switch (actionKbn)
+        {
+            case 0:
+                CharacterAnimator.SetInteger("ActionKbn", setActionKbn);
+                break;
+            case 1:
+                CharacterAnimator.SetInteger("ActionKbn", setActionKbn);
+                break;
+            case 11:
+                CharacterAnimator.SetInteger("ActionKbn", setActionKbn);
+                break;
+            // Code 10 hops by moving the transform rather than through the Animator parameter.
+            case 10:
+                StartCoroutine(DoJump());
+                return;
+            case 4:
+                objBasePos.SetActive(false);
+                break;
+            default:
+                return;
+        }
+    }
+
+    /// <summary>
+    /// One hop rises 0.3 units over three 0.025 s steps, falls the same 0.3, then pauses 0.2 s:
+    /// about 0.35 s per loop. The net offset is zero, so the character ends where it started.
+    /// </summary>
+    private IEnumerator DoJump()
+    {
+        if (actionKbn != 10)
+        {
+            yield break;
+        }
+        base.gameObject.transform.position += new Vector3(0f, 0.1f, 0f);
+        yield return new WaitForSeconds(0.025f);
+        base.gameObject.transform.position += new Vector3(0f, 0.1f, 0f);
+        yield return new WaitForSeconds(0.025f);
+        base.gameObject.transform.position += new Vector3(0f, 0.1f, 0f);
+        yield return new WaitForSeconds(0.025f);
+        base.gameObject.transform.position += new Vector3(0f, -0.1f, 0f);
+        yield return new WaitForSeconds(0.025f);
+        base.gameObject.transform.position += new Vector3(0f, -0.1f, 0f);
+        yield return new WaitForSeconds(0.025f);
+        base.gameObject.transform.position += new Vector3(0f, -0.1f, 0f);
+        yield return new WaitForSeconds(0.025f);
+        yield return new WaitForSeconds(0.1f);
+        yield return new WaitForSeconds(0.1f);
+        // The loop ends once the code changes, but only after a full hop, so the character never
+        // stops mid-air.
+        if (actionKbn != 10)
+        {
+            yield break;
+        }
+        StartCoroutine(DoJump());
+    }
+
+    private void Update()
+    {
+        base.UpdateBase();
+    }
+}
