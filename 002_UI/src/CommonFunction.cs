@@ -191,6 +191,12 @@ public class CommonFunction
         Other = 256,
     }
 
+    public enum ItemCategory : int
+    {
+        NA_0 = 0,
+        Zakka = 1,
+    }
+
     public enum ItemCdEnum : int
     {
         Banana = 1500,
@@ -261,6 +267,15 @@ public class CommonFunction
         SenarioLibrary = 19,
     }
 
+    public enum KasekiRoomAny : int
+    {
+        Left = 0x01,
+        Bottom = 0x02,
+        Right = 0x04,
+        Top = 0x08,
+        Center = 0x10,
+    }
+
     public enum QuestCd : int
     {
         Renkin = 1,
@@ -281,6 +296,16 @@ public class CommonFunction
         HyperRare = 3,
         Special = 4,
         Legend = 5,
+    }
+
+    public enum SaleKbn : int
+    {
+        No01 = 1,
+        No02 = 2,
+        No03 = 4,
+        No04 = 8,
+        No05 = 16,
+        No06 = 32,
     }
 
     public enum SenarioCd : int

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using CodeStage.AntiCheat.Storage;
 using System;
-using CodeStage.AntiCheat.ObscuredTypes;
 using System.Collections.Generic;
 using UnityEngine.Advertisements;
 

@@ -574,7 +574,7 @@ public partial class HomeManager : ManagerBase
 
                 // The status is saved here so the floor change is stored even if later steps leave
                 // the scene.
-                this.myDBManager.UpdateRecord<ESTATUS>(this.myStatus);
+                this.myDBManager.UpdateRecord(this.myStatus);
                 statusSaveFlag = true;
             }
             // Every scenario from 2 up saves the character and status. For 2 to 100 this writes
@@ -582,8 +582,8 @@ public partial class HomeManager : ManagerBase
             if (this.processSenarioCd >= 2)
             {
                 //　自キャラデータを保存
-                this.myDBManager.UpdateRecord<ECHARA>(this.myTChara.recECHARA);
-                this.myDBManager.UpdateRecord<ESTATUS>(this.myStatus);
+                this.myDBManager.UpdateRecord(this.myTChara.recECHARA);
+                this.myDBManager.UpdateRecord(this.myStatus);
             }
 
             //　一度シナリオを見たのでそれを登録する

@@ -94,7 +94,7 @@ public partial class HomeManager : ManagerBase
 		if (posObj != null)
 		{
 			RectTransform posRec = posObj.GetComponent<RectTransform>();
-			CommonFunction.CopySize(posRec, objItemListControls.objWindow);
+			CommonFunction.CopySize(posRec, objItemListControls.objWindow, null);
 		}
 
 
@@ -706,11 +706,11 @@ public partial class HomeManager : ManagerBase
 					locationStr = "錬金またはクエスト";
 					break;
 
-				case (int)CommonFunction.ItemKbnEnum.BuyItem:
+				case (int)CommonFunction.ItemKbnEnum.Syohi:
 					locationStr = "アイテムモール";
 					break;
 
-				case (int)CommonFunction.ItemKbnEnum.TYPE_10:
+				case (int)CommonFunction.ItemKbnEnum.Other:
 					//クエスト限定
 					if (tItem.ItemCd >= 1506 && tItem.ItemCd <= 1511 
 						|| tItem.ItemCd >= 1514 && tItem.ItemCd <= 1515)
@@ -1159,7 +1159,7 @@ public partial class HomeManager : ManagerBase
 
 		List<RITEM> getItems = myDBManager.SelectRItemList(
 			" where ItemKbn = " + ((int)CommonFunction.ItemKbnEnum.Material).ToString() 
-			+ " or ItemKbn = " + ((int)CommonFunction.ItemKbnEnum.BuyItem).ToString()
+			+ " or ItemKbn = " + ((int)CommonFunction.ItemKbnEnum.Syohi).ToString()
 			+ " or ItemKbn = " + ((int)CommonFunction.ItemKbnEnum.Kaseki).ToString()
 			, "ItemCd");
 

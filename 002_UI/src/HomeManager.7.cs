@@ -47,7 +47,7 @@ public partial class HomeManager : ManagerBase
 		objItemListControls.txtTitle.text = "歌石スロット" + spaceNo.ToString() + "\r\n歌石選択";
 		
 		// 歌石一覧の取得
-		List<RITEM> getItems = myDBManager.SelectRItemList(" where ItemKbn = " + ((int)CommonFunction.ItemKbn.Kaseki).ToString() + " ", "ItemNo");
+		List<RITEM> getItems = myDBManager.SelectRItemList(" where ItemKbn = " + ((int)CommonFunction.ItemKbnEnum.Kaseki).ToString() + " ", "ItemNo");
 		if(getItems == null || getItems.Count == 0)
 		{
 			isUpdating = false;
@@ -194,7 +194,7 @@ public partial class HomeManager : ManagerBase
 				
 				// For the Daikin item, the description text is used as a format string and the
 				// current money amount is placed into its {0} slot.
-				if(rec.ItemCd == ((int)CommonFunction.EItemCodeEnum.Daikin))
+				if(rec.ItemCd == ((int)CommonFunction.ItemCdEnum.ChangeOr))
 				{
 					long tmp = CommonFunction.GetMoney(myStatus);
 					
@@ -232,7 +232,7 @@ public partial class HomeManager : ManagerBase
 				
 				// Song stone rows add the first owned stone's ability and rarity to the name, and
 				// show its sell price in place of the description.
-				if((rec.RItem.ItemKbn == ((int)CommonFunction.ItemKbn.Kaseki)) && (rec.ItemList != null && rec.ItemList.Count > 0))
+				if((rec.RItem.ItemKbn == ((int)CommonFunction.ItemKbnEnum.Kaseki)) && (rec.ItemList != null && rec.ItemList.Count > 0))
 				{
 					objItemListControls.txtDetail_Name.text += " (" + CommonFunction.GetAbilityString(rec.ItemList[0].AbilityKbn1, rec.ItemList[0].Ability1) + ")";
 					objItemListControls.txtDetail_Name.text += CommonFunction.GetRarelityName(rec.ItemList[0].RareKbn);
@@ -249,7 +249,7 @@ public partial class HomeManager : ManagerBase
 				objItemListControls.btnDetail_Decide.gameObject.SetActive(true);
 				objItemListControls.btnDetail_Decide.interactable = true;
 				
-				if((rec.RItem.ItemKbn == ((int)CommonFunction.ItemKbn.Kaseki)) && (rec.ItemList != null && rec.ItemList.Count > 0))
+				if((rec.RItem.ItemKbn == ((int)CommonFunction.ItemKbnEnum.Kaseki)) && (rec.ItemList != null && rec.ItemList.Count > 0))
 				{
 					objItemListControls.txtDetail_Name.text += CommonFunction.GetRarelityName(rec.ItemList[0].RareKbn);
 					objItemListControls.txtDetail_Desc.text = "せいのう：" + CommonFunction.GetAbilityString(rec.ItemList[0].AbilityKbn1, rec.ItemList[0].Ability1);
@@ -512,10 +512,10 @@ public partial class HomeManager : ManagerBase
 			// flag and asks for the banner to be removed.
 			switch(rec.ItemCd)
 			{
-			case (int)CommonFunction.EItemCodeEnum.Daikin:
+			case (int)CommonFunction.ItemCdEnum.ChangeOr:
 				myStatus.Money += CommonFunction.GetMoney(myStatus);
 				break;
-			case (int)CommonFunction.EItemCodeEnum.TouristPass:
+			case (int)CommonFunction.ItemCdEnum.DelAd:
 				item = CommonFunction.CreateInitializedEITEM();
 				item.ItemCd = rec.RItem.ItemCd;
 				myStatus.IsSkipAd = 1;
@@ -544,17 +544,17 @@ public partial class HomeManager : ManagerBase
 			{
 				switch(item.ItemCd)
 				{
-				case (int)CommonFunction.EItemCodeEnum.TheatreTokenRoom1:
+				case (int)CommonFunction.ItemCdEnum.KasekiSlot1:
 					myStatus.KasekiKbn = myStatus.KasekiKbn | ((int)CommonFunction.KasekiRoomAny.Top);
 					break;
-				case (int)CommonFunction.EItemCodeEnum.TheatreTokenRoom2:
+				case (int)CommonFunction.ItemCdEnum.KasekiSlot2:
 					myStatus.KasekiKbn = myStatus.KasekiKbn | ((int)CommonFunction.KasekiRoomAny.Center);
 					break;
-				case (int)CommonFunction.EItemCodeEnum.ItemRoomPass:
-					myStatus.SalesKbn = myStatus.SalesKbn | ((int)CommonFunction.SellKbnEnum.Recover);
+				case (int)CommonFunction.ItemCdEnum.RotenWaku1:
+					myStatus.SalesKbn = myStatus.SalesKbn | ((int)CommonFunction.SaleKbn.No05);
 					break;
-				case (int)CommonFunction.EItemCodeEnum.QuestRoomPass:
-					myStatus.SalesKbn = myStatus.SalesKbn | ((int)CommonFunction.SellKbnEnum.Kaseki);
+				case (int)CommonFunction.ItemCdEnum.RotenWaku2:
+					myStatus.SalesKbn = myStatus.SalesKbn | ((int)CommonFunction.SaleKbn.No06);
 					break;
 				}
 			}
@@ -701,11 +701,11 @@ public partial class HomeManager : ManagerBase
 			// and no purchase is made.
 			switch(rec.ItemCd)
 			{
-			case (int)CommonFunction.EItemCodeEnum.Apple100:pManager.BuyItem_Apple100();break;
-			case (int)CommonFunction.EItemCodeEnum.Apple550:pManager.BuyItem_Apple550();break;
-			case (int)CommonFunction.EItemCodeEnum.Apple1100:pManager.BuyItem_Apple1100();break;
-			case (int)CommonFunction.EItemCodeEnum.Apple3300:pManager.BuyItem_Apple3300();break;
-			case (int)CommonFunction.EItemCodeEnum.Apple5500:pManager.BuyItem_Apple5500();break;
+			case (int)CommonFunction.ItemCdEnum.Apple100:pManager.BuyItem_Apple100();break;
+			case (int)CommonFunction.ItemCdEnum.Apple525:pManager.BuyItem_Apple550();break;
+			case (int)CommonFunction.ItemCdEnum.Apple1100:pManager.BuyItem_Apple1100();break;
+			case (int)CommonFunction.ItemCdEnum.Apple3450:pManager.BuyItem_Apple3300();break;
+			case (int)CommonFunction.ItemCdEnum.Apple6000:pManager.BuyItem_Apple5500();break;
 			}
 		}
 		isUpdating = false;

@@ -925,7 +925,7 @@ public partial class HomeManager : ManagerBase
                 {
                     nowZairyo = new List<EITEM>();
                 }
-                var abilityValue = mRec.Ability;
+                float abilityValue = mRec.Ability;
                 // AbilityKbn 3 materials count at 0.23 of their ability.
                 if (mRec.AbilityKbn == 3)
                 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using CommonClass;
 using UnityEngine.Purchasing;
 using UnityEngine.Advertisements;
 using UnityEngine.Purchasing.Extension;
@@ -44,7 +43,6 @@ public partial class HomeManager : ManagerBase
 
 	#region メンバー変数
 
-	static HomeManager main = null;
 
 	#endregion
 

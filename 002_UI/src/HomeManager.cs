@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.Advertisements;
-using MiniJSON;
 using UnityEngine.Purchasing;
 using System.Linq;
 
@@ -18,7 +17,7 @@ public partial class HomeManager : ManagerBase {
 	private ESTATUS myStatus = null;
 	private List<GameObject> objSubWindows = null;
 	private bool isOptionDataSetting = false;
-	public static CommonFunction.BattleMode BattleMode = CommonFunction.BattleMode.simulation;
+	public static CommonFunction.BattleMode BattleMode = CommonFunction.BattleMode.None;
 	private List<TMONSTER> monsterList = null;
 	private TMONSTER targetMonster = null;
 	private TSTATUS myTStatus = null;

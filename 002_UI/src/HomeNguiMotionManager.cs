@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using CodeStage.AntiCheat.Storage;
 
 /// <summary>
 /// Makes configured decorative objects hop once their timer reaches MotionSpan, one hop at a time
