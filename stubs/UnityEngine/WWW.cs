@@ -1,10 +1,9 @@
-// Stand-in for UnityEngine.WWW: reads a file path or file:// URL at once; fetches http(s) with
-// HttpClient, its scheme, host and port replaced by WWW_BASE_URL (no setting, no network).
+// Stand-in for UnityEngine.WWW: reads a file path or file:// URL, or fetches http(s) with HttpClient
+// (its scheme, host and port replaced by WWW_BASE_URL; no setting, no network), done when made.
 using System;
 using System.IO;
 using System.Net.Http;
 using System.Text;
-using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -12,7 +11,6 @@ namespace UnityEngine
     {
         private static readonly HttpClient _Client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
 
-        private readonly Task<byte[]> _Task;
         private byte[] _Bytes;
         private string _Error;
 
@@ -26,8 +24,14 @@ namespace UnityEngine
                     _Error = "Cannot connect to destination host (no WWW_BASE_URL)";
                     return;
                 }
-                var target = new Uri(new Uri(baseUrl), new Uri(url).PathAndQuery);
-                _Task = _Client.GetByteArrayAsync(target);
+                try
+                {
+                    _Bytes = _Client.GetByteArrayAsync(new Uri(new Uri(baseUrl), new Uri(url).PathAndQuery)).GetAwaiter().GetResult();
+                }
+                catch (Exception e)
+                {
+                    _Error = e.Message;
+                }
                 return;
             }
             var path = url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : url;
@@ -41,33 +45,11 @@ namespace UnityEngine
             }
         }
 
-        public bool isDone
-        {
-            get
-            {
-                if (_Task == null || _Bytes != null || _Error != null)
-                {
-                    return true;
-                }
-                if (!_Task.IsCompleted)
-                {
-                    return false;
-                }
-                if (_Task.IsCompletedSuccessfully)
-                {
-                    _Bytes = _Task.Result;
-                }
-                else
-                {
-                    _Error = _Task.Exception?.GetBaseException().Message ?? "request failed";
-                }
-                return true;
-            }
-        }
+        public bool isDone { get { return true; } }
 
-        public string error { get { return isDone ? _Error : null; } }
+        public string error { get { return _Error; } }
 
-        public byte[] bytes { get { return isDone ? _Bytes : null; } }
+        public byte[] bytes { get { return _Bytes; } }
 
         public string text { get { return bytes == null ? string.Empty : Encoding.UTF8.GetString(bytes); } }
 
