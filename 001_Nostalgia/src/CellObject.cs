@@ -53,7 +53,7 @@ namespace Nostalgia
             {
                 ComponentUtility.RecordObject(gameObject, "Set Position");
 
-                gameObject.name = "Cell " + position.ToString();
+                gameObject.name = "Cell " + ((Point2)position).ToString();
             }
 
             ComponentUtility.RecordObject(this, "Set Position");

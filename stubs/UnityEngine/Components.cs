@@ -91,7 +91,17 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
+        private MaterialPropertyBlock _Block;
+
         public bool enabled { get; set; } = true;
+
+        public Material sharedMaterial { get; set; }
+
+        public int sortingLayerID { get; set; }
+
+        public int sortingOrder { get; set; }
+
+        public void SetPropertyBlock(MaterialPropertyBlock properties) { _Block = properties; }
     }
 
     public class SpriteRenderer : Renderer
