@@ -12,16 +12,11 @@ public class TITEM : System.IComparable<TITEM>
 
     #region | Method |
     /// <summary>
-    /// With sortKbn No every pair compares equal, so List.Sort leaves no defined order. GetDateTime
-    /// puts newest first, then falls back to record number order. Mixed record kinds compare as 0.
+    /// GetDateTime puts newest first, then falls back to record number order; No orders by record
+    /// number alone. Mixed record kinds compare as 0.
     /// </summary>
     public int CompareTo(TITEM other)
     {
-        if(sortKbn == CommonFunction.SortKbnEnum.No)
-        {
-            return 0;
-        }
-
 		// Read once because MaxTime scans the whole ItemList on each access.
 		long tmpMaxTime = this.MaxTime;
 		long tmpOtherTime = other.MaxTime;
