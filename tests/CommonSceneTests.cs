@@ -9,7 +9,7 @@ public class CommonSceneTests
     public void FreshStartMakesTheSaveTablesAndTheStatusRow()
     {
         string data;
-        using (var game = new Game())
+        using (var game = new Game(null, false))
         {
             data = game.DataPath;
             Assert.Equal("EACCEPT|ECHARA|EITEM|EITEM_HISTORY|EQUEST|ESENARIO|ESTATUS",
@@ -18,7 +18,7 @@ public class CommonSceneTests
         }
         Assert.Contains("OpenTheDoor1_init\ti\t1", File.ReadAllText(Path.Combine(data, "PlayerPrefs.txt")));
 
-        using (var again = new Game(data))
+        using (var again = new Game(data, false))
         {
             Assert.DoesNotContain("Insert Table", again.Output());
             Assert.Equal("1", again.Sql("select count(*) from ESTATUS"));
@@ -32,7 +32,7 @@ public class CommonSceneTests
         Game.Sqlite(Path.Combine(data, "save.db"), "create table ESTATUS (StatusCd INTEGER, Money INTEGER, Apple INTEGER, MaxFloorNo INTEGER, NowFloorNo INTEGER, StoryNo INTEGER, CharaName TEXT, BgmVolume REAL, SeVolume REAL, IsSkipAd INTEGER, KasekiKbn INTEGER, SalesKbn INTEGER, PRIMARY KEY(StatusCd)); insert into ESTATUS values (1, 5000, 2, 3, 2, 1, 'Mia', 1.0, 0.6, 0, 1, 3);");
         File.WriteAllText(Path.Combine(data, "PlayerPrefs.txt"), "OpenTheDoor1_init\ti\t1\n");
 
-        using (var game = new Game(data))
+        using (var game = new Game(data, false))
         {
             Assert.Contains("■Insert Column : ESTATUS/IsCleared", game.Output());
             Assert.Equal("5000|2|0", game.Sql("select Money, NowFloorNo, IsCleared from ESTATUS"));

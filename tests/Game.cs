@@ -1,6 +1,10 @@
 using System;
+using System.Collections;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Loader;
 using Xunit;
@@ -9,7 +13,8 @@ using Xunit;
 
 /// <summary>
 /// Starts the game through the host's own code in a fresh load context (fresh statics) with its own
-/// DATA_PATH, passes typed lines to it and reads its output and save data.
+/// DATA_PATH, passes typed lines to it and reads its output, its objects and its save data. The
+/// time service replacement answers on loopback unless a test turns it off.
 /// </summary>
 public sealed class Game : IDisposable
 {
@@ -22,6 +27,16 @@ public sealed class Game : IDisposable
         }
     }
 
+    private static readonly Lazy<string> timeService = new Lazy<string>(() =>
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        TimeServer.Program.Start(port);
+        return "http://127.0.0.1:" + port;
+    });
+
     private readonly Context context = new Context();
     private readonly StringWriter output = new StringWriter();
     private readonly object player;
@@ -29,11 +44,11 @@ public sealed class Game : IDisposable
 
     public string DataPath { get; }
 
-    public Game(string dataPath = null, Action<Game> beforeStart = null)
+    public Game(string dataPath = null, bool withTimeService = true)
     {
         DataPath = dataPath ?? NewDataPath();
         Environment.SetEnvironmentVariable("DATA_PATH", DataPath);
-        beforeStart?.Invoke(this);
+        Environment.SetEnvironmentVariable("WWW_BASE_URL", withTimeService ? timeService.Value : null);
         var type = context.LoadFromAssemblyName(new AssemblyName("Host")).GetType("Player");
         player = Activator.CreateInstance(type, output);
         Invoke("Start");
@@ -44,6 +59,30 @@ public sealed class Game : IDisposable
         var path = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(path);
         return path;
+    }
+
+    /// <summary>
+    /// A data folder whose save the game made on a first start, then changed by the SQL (and the
+    /// PlayerPrefs lines added), as a player's earlier play would have.
+    /// </summary>
+    public static string Save(string sql, params string[] prefs)
+    {
+        string path;
+        using (var first = new Game(null, false))
+        {
+            path = first.DataPath;
+        }
+        Sqlite(Path.Combine(path, "save.db"), sql);
+        File.AppendAllLines(Path.Combine(path, "PlayerPrefs.txt"), prefs);
+        return path;
+    }
+
+    /// <summary>A save that has seen the opening talk, at home after the start.</summary>
+    public static Game AtHome(string sql = "", params string[] prefs)
+    {
+        var game = new Game(Save("update ESTATUS set StoryNo = 1, CharaName = 'Mia'; " + sql, prefs));
+        game.Tap("ChangeSceneMain scnTitle scnHome", "wait 2");
+        return game;
     }
 
     private object Invoke(string method, params object[] args)
@@ -72,6 +111,43 @@ public sealed class Game : IDisposable
 
     public bool Running { get { return (bool)player.GetType().GetProperty("Running").GetValue(player); } }
 
+    /// <summary>
+    /// Reads a member path from the n-th active component of a type, e.g.
+    /// "HomeManager#1.objCommonControls.objInfo_Ads.activeSelf".
+    /// </summary>
+    public object Get(string path)
+    {
+        int dot = path.IndexOf('.');
+        var target = path.Substring(0, dot).Split('#');
+        int index = target.Length > 1 ? int.Parse(target[1]) : 1;
+        var engine = context.LoadFromAssemblyName(new AssemblyName("Stubs")).GetType("UnityEngine.Engine");
+        var component = ((IEnumerable)engine.GetProperty("behaviours").GetValue(null)).Cast<object>()
+            .Where(c => c.GetType().Name == target[0]).ElementAt(index - 1);
+        return Member(component, path.Substring(dot + 1));
+    }
+
+    /// <summary>Reads a dotted path of fields and properties, public or not.</summary>
+    public static object Member(object obj, string path)
+    {
+        foreach (var name in path.Split('.'))
+        {
+            object next = null;
+            for (var t = obj.GetType(); t != null; t = t.BaseType)
+            {
+                const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+                var field = t.GetField(name, flags);
+                var property = t.GetProperty(name, flags);
+                if (field != null || property != null)
+                {
+                    next = field != null ? field.GetValue(obj) : property.GetValue(obj);
+                    break;
+                }
+            }
+            obj = next;
+        }
+        return obj;
+    }
+
     /// <summary>Calls a public static method of the game's own load context, as a test's own call.</summary>
     public void CallStatic(string assembly, string type, string method)
     {
@@ -82,6 +158,11 @@ public sealed class Game : IDisposable
     public string Sql(string sql)
     {
         return Sqlite(Path.Combine(DataPath, "save.db"), sql);
+    }
+
+    public string Prefs()
+    {
+        return File.ReadAllText(Path.Combine(DataPath, "PlayerPrefs.txt"));
     }
 
     public static string Sqlite(string file, string sql)
@@ -98,11 +179,5 @@ public sealed class Game : IDisposable
     public void Dispose()
     {
         Invoke("Quit");
-        Engine("log", Console.Out);
-    }
-
-    private void Engine(string property, object value)
-    {
-        context.LoadFromAssemblyName(new AssemblyName("Stubs")).GetType("UnityEngine.Engine").GetProperty(property).SetValue(null, value);
     }
 }

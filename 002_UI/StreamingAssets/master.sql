@@ -164,7 +164,7 @@ INSERT INTO RMONSTER (MonsterCd, MonsterNo, MonsterNm, MonsterKbn, FloorNo1, Flo
     (5, 5, 'ミノタウロス', 1, 3, 0, 0, 0, 250, 1.4, 0, 50, 60, 3, 100),
     (6, 6, 'ワイバーン', 1, 3, 0, 0, 0, 300, 1.4, 0, 60, 80, 4, 100),
     (7, 7, 'ドラゴン', 1, 99, 0, 0, 0, 5000, 1.6, 0, 500, 900, 4, 200),
-    (8, 8, 'ゴースト', 1, 99, 0, 0, 0, 6000, 1.6, 0, 600, 1000, 1, 200);
+    (8, 8, 'ゴースト', 1, 99, 0, 0, 0, 6000, 1.6, 0, 600, 1000, 3, 200);
 
 -- Quests: delivery (ItemCd/Num), counters (QuestKbn 1-9 against K_QUEST_n), money (6), item
 -- history (7) and doors (10000 + floor). Money < 0 gives apples, > 0 gives Or.
