@@ -77,12 +77,23 @@ public sealed class Game : IDisposable
         return path;
     }
 
-    /// <summary>A save that has seen the opening talk, at home after the start.</summary>
+    /// <summary>
+    /// A save that has seen the opening talk, at home after the start; what the start printed is
+    /// part of the next Tap's output.
+    /// </summary>
     public static Game AtHome(string sql = "", params string[] prefs)
     {
         var game = new Game(Save("update ESTATUS set StoryNo = 1, CharaName = 'Mia'; " + sql, prefs));
-        game.Tap("ChangeSceneMain scnTitle scnHome", "wait 2");
+        game.Invoke("Tap", "ChangeSceneMain scnTitle scnHome");
+        game.Invoke("Tap", "wait 2");
         return game;
+    }
+
+    /// <summary>SQL for one saved item row, every column given as the game writes them.</summary>
+    public static string Item(int itemCd, int seqNo, int rareKbn = 1, int abilityKbn = 0, long ability = 0, int saleKbn = 0, int kasekiKbn = 0)
+    {
+        return string.Format("insert into EITEM (ItemCd, SeqNo, RareKbn, AbilityKbn1, Ability1, AbilityKbn2, Ability2, AbilityKbn3, Ability3, SaleKbn, KasekiKbn, GetDateTime) values ({0}, {1}, {2}, {3}, {4}, 0, 0, 0, 0, {5}, {6}, 20260101000000); ",
+            itemCd, seqNo, rareKbn, abilityKbn, ability, saleKbn, kasekiKbn);
     }
 
     private object Invoke(string method, params object[] args)
@@ -134,7 +145,7 @@ public sealed class Game : IDisposable
             object next = null;
             for (var t = obj.GetType(); t != null; t = t.BaseType)
             {
-                const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+                const BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
                 var field = t.GetField(name, flags);
                 var property = t.GetProperty(name, flags);
                 if (field != null || property != null)
@@ -178,6 +189,10 @@ public sealed class Game : IDisposable
 
     public void Dispose()
     {
+        if (Environment.GetEnvironmentVariable("GAME_LOG") != null)
+        {
+            File.AppendAllText(Environment.GetEnvironmentVariable("GAME_LOG"), output.ToString());
+        }
         Invoke("Quit");
     }
 }

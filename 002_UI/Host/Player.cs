@@ -143,10 +143,18 @@ public sealed class Player
     }
 
     /// <summary>
-    /// フレームを回して、表示中で文字の変わったTextを「名前: 文字」で出力する
+    /// 1秒ごとにフレームを回して、表示中で文字の変わったTextを「名前: 文字」で出力する
     /// </summary>
     private void Advance(float seconds)
     {
+        for (; seconds > 1f && Running; seconds -= 1f)
+        {
+            Advance(1f);
+        }
+        if (!Running)
+        {
+            return;
+        }
         Engine.Run(seconds);
 
         foreach (var text in Engine.behaviours.OfType<Text>())

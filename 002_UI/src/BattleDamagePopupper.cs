@@ -117,7 +117,7 @@ public class BattleDamagePopupper : MonoBehaviour
             gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
             // A non-numeric damage string goes through CommonFunction.ToLong before doubling.
             var damage = CommonFunction.ToLong(tmpDamage) * 2;
-            ShowDamage(damage.ToString(), tmpDispPosition + new Vector3(0, 0.25f, 0f), tmpTopColor, tmpBottomColor ,true);
+            ShowDamage(damage.ToString(), tmpDispPosition + new Vector3(0, 0.25f, 0f), tmpTopColor, tmpBottomColor, tmpIsCritical);
             myEffectManager.Play(CommonFunction.EffectNo.frameout);
 
             IsDoubleMode = false;
