@@ -189,10 +189,6 @@ public sealed class Game : IDisposable
 
     public void Dispose()
     {
-        if (Environment.GetEnvironmentVariable("GAME_LOG") != null)
-        {
-            File.AppendAllText(Environment.GetEnvironmentVariable("GAME_LOG"), output.ToString());
-        }
         Invoke("Quit");
     }
 }
