@@ -64,16 +64,14 @@ public sealed class Player
                     Input.ReleaseKey(key);
                     break;
                 case "down":
+                    // 押した状態は1フレームだけ進めて、続く「up」とでフリックになる
+                    Input.MovePointer(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
+                    Input.PressKey(KeyCode.Mouse0);
+                    Engine.Frame();
+                    return;
                 case "up":
                     Input.MovePointer(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
-                    if (words[0] == "down")
-                    {
-                        Input.PressKey(KeyCode.Mouse0);
-                    }
-                    else
-                    {
-                        Input.ReleaseKey(KeyCode.Mouse0);
-                    }
+                    Input.ReleaseKey(KeyCode.Mouse0);
                     break;
                 case "pause":
                 case "resume":

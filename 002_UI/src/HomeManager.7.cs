@@ -500,6 +500,7 @@ public partial class HomeManager : ManagerBase
 		}
 		if(rec == null)
 		{
+			isUpdating = false;
 			ShowConfirmWindow("購入に失敗しました。");
 		}
 		else
