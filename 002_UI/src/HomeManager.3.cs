@@ -436,7 +436,7 @@ public partial class HomeManager : ManagerBase
         // 歌石スロットを解放できる場合
         if ((this.myStatus.KasekiKbn & 0x01) == 0)
         {
-            this.myStatus.KasekiKbn = 1;
+            this.myStatus.KasekiKbn |= 1;
             this.myDBManager.UpdateRecord(this.myStatus);
         }
 
