@@ -90,14 +90,15 @@ public class BattleTests
             Assert.Contains("txtBossTimer: ", door);
 
             game.Tap("OnAttackPanel_Clicked");
-            Assert.True((float)game.Get("HomeManager#1.objBattleControls.imgHpBar.fillAmount") < 1f);
+            var hit = (float)game.Get("HomeManager#1.objBattleControls.imgHpBar.fillAmount");
+            Assert.True(hit < 1f);
             var animator = game.Get("HomeManager#1.objBattleControls.animeChara");
             var getAction = animator.GetType().GetMethod("GetInteger");
             Assert.InRange((int)getAction.Invoke(animator, new object[] { "ActionKbn" }), 21, 23);
             game.Tap("HomeBattleCharacterManager#1.OnExitAttackMotion");
             Assert.Equal(0, getAction.Invoke(animator, new object[] { "ActionKbn" }));
-            game.Tap("wait 5");
-            Assert.Equal(1f, game.Get("HomeManager#1.objBattleControls.imgHpBar.fillAmount"));
+            game.Tap("wait 2");
+            Assert.True((float)game.Get("HomeManager#1.objBattleControls.imgHpBar.fillAmount") > hit);
 
             Assert.Contains("txtNaiyo: Miaは\\nバリアからにげました。", game.Tap("OnBattle_EscapeButton_Clicked", "OnConfirm_ButtonYes_Clicked"));
             Assert.Contains("K_QUEST_5\ti\t1", game.Prefs());

@@ -14,7 +14,8 @@ public class OfflineAdsOptionsTests
     [Fact]
     public void TimeAwayIsTalliedInMinutesWhenTheTimeIsKnown()
     {
-        using (var game = Game.AtHome(Chara, SavedDate(TimeSpan.FromHours(2))))
+        var twoHours = SavedDate(TimeSpan.FromHours(2));
+        using (var game = Game.AtHome(Chara, twoHours))
         {
             var tally = game.Tap("wait 3");
             Assert.Contains("txtAt_Time: 2時間0分", tally);
@@ -22,17 +23,18 @@ public class OfflineAdsOptionsTests
             Assert.True(long.Parse(game.Sql("select Money from ESTATUS")) > 5000);
             Assert.NotEqual("1", game.Sql("select Level from ECHARA"));
             Assert.True((bool)game.Get("HomeManager#1.objCommonControls.objInfo_AutoBattle.activeSelf"));
-            Assert.DoesNotContain(SavedDate(TimeSpan.FromHours(2)), game.Prefs());
+            Assert.DoesNotContain(twoHours, game.Prefs());
 
             game.Tap("OnInformation_AutoBattleButton_Clicked");
             Assert.True((bool)game.Get("HomeManager#1.objSubWindow_AutoBattle.activeSelf"));
             Assert.Contains("K_QUEST_8\ti\t1", game.Prefs());
         }
 
-        using (var game = Game.AtHome(Chara, SavedDate(TimeSpan.FromMinutes(4))))
+        var fourMinutes = SavedDate(TimeSpan.FromMinutes(4));
+        using (var game = Game.AtHome(Chara, fourMinutes))
         {
             Assert.DoesNotContain("txtAt_Time", game.Tap("wait 3"));
-            Assert.Contains(SavedDate(TimeSpan.FromMinutes(4)), game.Prefs());
+            Assert.Contains(fourMinutes, game.Prefs());
         }
     }
 
