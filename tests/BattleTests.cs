@@ -4,14 +4,12 @@ using Xunit;
 
 public class BattleTests
 {
-    private const string Chara = "insert into ECHARA (CharaCd, Level, Atk, Spd, Rate, Exp, TenseiCnt) values (1, 1, 20, 10, 1, {0}, 0);";
-
     [Fact]
     public void AutoKillsGiveExpMoneyAndDropsAndDoubleHitsKeepTheirFont()
     {
         // Two equipped stones: every hit doubles (DoubleAtk 100%) and every kill drops (DropUp).
         var stones = Game.Item(2000, 1, 4, 8, 1000, 0, 1) + Game.Item(2000, 2, 5, 15, 40000, 0, 2);
-        using (var game = Game.AtHome(string.Format(Chara, 90) + stones))
+        using (var game = Game.AtHome(Game.Chara(1, 20, 90) + stones))
         {
             var auto = game.Tap("wait 8");
             Assert.Matches("txtResult: 経験値:<color=aqua>(30|45)</color>　オル:<color=yellow>(15|24)</color>　アイテム:<color=white>(スライムゼリー|コウモリの羽)</color>", auto);
@@ -44,7 +42,7 @@ public class BattleTests
     [Fact]
     public void ManualKillsGiveTenTimesAndHoldingWithTheBurstItemKeepsAttacking()
     {
-        using (var game = Game.AtHome(string.Format(Chara, 0) + Game.Item(10012, 1)))
+        using (var game = Game.AtHome(Game.Chara() + Game.Item(10012, 1)))
         {
             var held = game.Tap("OnTapWindow_Clicked", "wait 20");
             Assert.True((bool)game.Get("HomeManager#1.isBursting"));
@@ -81,7 +79,7 @@ public class BattleTests
     [Fact]
     public void DoorBattleCanBeEscapedAndWinningOpensTheNextFloor()
     {
-        using (var game = Game.AtHome("insert into ECHARA (CharaCd, Level, Atk, Spd, Rate, Exp, TenseiCnt) values (1, 1, 100, 10, 1, 0, 0);"))
+        using (var game = Game.AtHome(Game.Chara(1, 100)))
         {
             Assert.Contains("txtDoor_title: 1Fのドアに挑戦します。", game.Tap("OnBattle_DoorButton_Clicked"));
             var door = game.Tap("OnConfirmButton_ManualBattle_Clicked", "wait 2");
@@ -116,13 +114,13 @@ public class BattleTests
     [Fact]
     public void SkippingThreeHoursCostsAnAppleAndTalliesTheBattle()
     {
-        using (var game = Game.AtHome(string.Format(Chara, 0)))
+        using (var game = Game.AtHome(Game.Chara()))
         {
             Assert.Contains("※魔法のリンゴが足りません。", game.Tap("OnBattle_SkipButton_Clicked"));
             game.Tap("OnConfirm_ButtonOk_Clicked");
             Assert.Equal("0|1", game.Sql("select Apple, Level from ESTATUS, ECHARA"));
         }
-        using (var game = Game.AtHome(string.Format(Chara, 0) + "update ESTATUS set Apple = 1;"))
+        using (var game = Game.AtHome(Game.Chara() + "update ESTATUS set Apple = 1;"))
         {
             game.Tap("OnBattle_SkipButton_Clicked");
             var tally = game.Tap("OnConfirm_ButtonYes_Clicked", "wait 2");
@@ -141,7 +139,7 @@ public class BattleTests
     [Fact]
     public void WinningTheLastDoorRollsTheEndingAndQuits()
     {
-        using (var game = Game.AtHome("update ESTATUS set NowFloorNo = 99, MaxFloorNo = 99; insert into ECHARA (CharaCd, Level, Atk, Spd, Rate, Exp, TenseiCnt) values (1, 1, 100000000, 10, 1, 0, 0);"))
+        using (var game = Game.AtHome("update ESTATUS set NowFloorNo = 99, MaxFloorNo = 99; " + Game.Chara(1, 100000000)))
         {
             game.Tap("OnBattle_DoorButton_Clicked");
             Assert.Contains("txtSerif: ついに……ひらかれるのか……。", game.Tap("OnConfirmButton_AutoBattle_Clicked", "wait 10"));

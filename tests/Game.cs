@@ -89,6 +89,15 @@ public sealed class Game : IDisposable
         return game;
     }
 
+    /// <summary>PlayerPrefs line: every help already seen, so no first-visit help opens.</summary>
+    public const string AllHelpSeen = "OpenTheDoor1_tutorial\ti\t510";
+
+    /// <summary>SQL for the saved character (Atk 0: the battle goes on but kills nothing).</summary>
+    public static string Chara(int level = 1, long atk = 20, long exp = 0)
+    {
+        return "insert into ECHARA (CharaCd, Level, Atk, Spd, Rate, Exp, TenseiCnt) values (1, " + level + ", " + atk + ", 10, 1, " + exp + ", 0); ";
+    }
+
     /// <summary>SQL for one saved item row, every column given as the game writes them.</summary>
     public static string Item(int itemCd, int seqNo, int rareKbn = 1, int abilityKbn = 0, long ability = 0, int saleKbn = 0, int kasekiKbn = 0)
     {

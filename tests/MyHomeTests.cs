@@ -2,17 +2,10 @@ using Xunit;
 
 public class MyHomeTests
 {
-    private const string AllHelpSeen = "OpenTheDoor1_tutorial\ti\t510";
-
-    private static string Chara(int level, long atk, long apple = 0, long spd = 10)
-    {
-        return "insert into ECHARA (CharaCd, Level, Atk, Spd, Rate, Exp, TenseiCnt) values (1, " + level + ", " + atk + ", " + spd + ", 1, 30, 0); update ESTATUS set Apple = " + apple + ";";
-    }
-
     [Fact]
     public void StatusShowsTheCharacterAndOpensTheFirstSlotKeepingWonSlots()
     {
-        using (var game = Game.AtHome(Chara(2, 0) + "update ESTATUS set KasekiKbn = 2;", AllHelpSeen))
+        using (var game = Game.AtHome(Game.Chara(2, 0, 30) + "update ESTATUS set KasekiKbn = 2;", Game.AllHelpSeen))
         {
             var status = game.Tap("OnMyHomeButton_Clicked");
             Assert.Contains("txtName: Mia", status);
@@ -31,7 +24,7 @@ public class MyHomeTests
     public void SongStonesGoIntoOpenSlotsAndReplaceTheOneThere()
     {
         var stones = Game.Item(2000, 1, 1, 3, 30).Replace("20260101000000", "20260101000001") + Game.Item(2000, 2, 1, 3, 50);
-        using (var game = Game.AtHome(Chara(1, 0) + stones, AllHelpSeen))
+        using (var game = Game.AtHome(Game.Chara(1, 0, 30) + stones, Game.AllHelpSeen))
         {
             game.Tap("OnMyHomeButton_Clicked");
             Assert.Contains("txtNaiyo: [歌石スロット３]\\nバンじいの家で発生するクエストを", game.Tap("OnMyHome_Kaseki3_Clicked"));
@@ -54,7 +47,7 @@ public class MyHomeTests
     public void AlchemyTurnsMaterialsIntoAStoneOrWearsTheStonesDown()
     {
         var materials = Game.Item(1, 1) + Game.Item(1, 2) + Game.Item(1003, 1, 1, 12, 200);
-        using (var game = Game.AtHome(Chara(1, 0) + materials + "update ESTATUS set Money = 5000;", AllHelpSeen))
+        using (var game = Game.AtHome(Game.Chara(1, 0, 30) + materials + "update ESTATUS set Money = 5000;", Game.AllHelpSeen))
         {
             game.Tap("OnMyHomeButton_Clicked", "OnMyHome_Renkin_Clicked");
             Assert.False((bool)game.Get("HomeManager#1.objItemListControls.btnRenkin_Decide.interactable"));
@@ -74,7 +67,7 @@ public class MyHomeTests
         }
 
         var stoneAndMaterials = Game.Item(2000, 1, 5, 1, 100) + Game.Item(1, 1) + Game.Item(1, 2);
-        using (var game = Game.AtHome(Chara(1, 0) + stoneAndMaterials + "update ESTATUS set Money = 100000;", AllHelpSeen))
+        using (var game = Game.AtHome(Game.Chara(1, 0, 30) + stoneAndMaterials + "update ESTATUS set Money = 100000;", Game.AllHelpSeen))
         {
             game.Tap("OnMyHomeButton_Clicked", "OnMyHome_Renkin_Clicked", "HomeItemObject#1.OnIncreaseButtonClicked", "HomeItemObject#1.OnIncreaseButtonClicked", "HomeItemObject#2.OnIncreaseButtonClicked");
             Assert.Equal("0.0％", game.Get("HomeManager#1.objItemListControls.txtRenkin_Rate.text"));
@@ -84,7 +77,7 @@ public class MyHomeTests
             Assert.Equal("0", game.Sql("select count(*) from EITEM where ItemCd = 1"));
         }
 
-        using (var game = Game.AtHome(Chara(1, 0) + materials + "update ESTATUS set Money = 50;", AllHelpSeen))
+        using (var game = Game.AtHome(Game.Chara(1, 0, 30) + materials + "update ESTATUS set Money = 50;", Game.AllHelpSeen))
         {
             game.Tap("OnMyHomeButton_Clicked", "OnMyHome_Renkin_Clicked", "HomeItemObject#1.OnIncreaseButtonClicked");
             Assert.False((bool)game.Get("HomeManager#1.objItemListControls.btnRenkin_Decide.interactable"));
@@ -94,13 +87,13 @@ public class MyHomeTests
     [Fact]
     public void RebirthNeedsLevelAndApplesAndResetsTheCharacterStronger()
     {
-        using (var game = Game.AtHome(Chara(79, 500, 1), AllHelpSeen))
+        using (var game = Game.AtHome(Game.Chara(79, 500, 30) + "update ESTATUS set Apple = 1;", Game.AllHelpSeen))
         {
             game.Tap("OnMyHomeButton_Clicked", "OnMyHome_Tensei_Clicked");
             Assert.False((bool)game.Get("HomeManager#1.objConfirmControls.btnTensei_Decide.interactable"));
         }
 
-        using (var game = Game.AtHome(Chara(80, 500, 1), AllHelpSeen))
+        using (var game = Game.AtHome(Game.Chara(80, 500, 30) + "update ESTATUS set Apple = 1;", Game.AllHelpSeen))
         {
             var asked = game.Tap("OnMyHomeButton_Clicked", "OnMyHome_Tensei_Clicked");
             Assert.Contains("txtTensei_Apple: 1コ", asked);

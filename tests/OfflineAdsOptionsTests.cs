@@ -4,8 +4,6 @@ using Xunit;
 
 public class OfflineAdsOptionsTests
 {
-    private const string Chara = "insert into ECHARA (CharaCd, Level, Atk, Spd, Rate, Exp, TenseiCnt) values (1, 1, 20, 10, 1, 0, 0);";
-
     private static string SavedDate(TimeSpan ago)
     {
         return "OpenTheDoor1_date\ts\t" + DateTime.UtcNow.AddHours(9).Subtract(ago).ToString("yyyy-MM-dd-HH-mm-ss");
@@ -15,7 +13,7 @@ public class OfflineAdsOptionsTests
     public void TimeAwayIsTalliedInMinutesWhenTheTimeIsKnown()
     {
         var twoHours = SavedDate(TimeSpan.FromHours(2));
-        using (var game = Game.AtHome(Chara, twoHours))
+        using (var game = Game.AtHome(Game.Chara(), twoHours))
         {
             var tally = game.Tap("wait 3");
             Assert.Contains("txtAt_Time: 2時間0分", tally);
@@ -31,7 +29,7 @@ public class OfflineAdsOptionsTests
         }
 
         var fourMinutes = SavedDate(TimeSpan.FromMinutes(4));
-        using (var game = Game.AtHome(Chara, fourMinutes))
+        using (var game = Game.AtHome(Game.Chara(), fourMinutes))
         {
             Assert.DoesNotContain("txtAt_Time", game.Tap("wait 3"));
             Assert.Contains(fourMinutes, game.Prefs());
@@ -41,7 +39,7 @@ public class OfflineAdsOptionsTests
     [Fact]
     public void WithoutTheTimeServiceNothingIsTallied()
     {
-        var data = Game.Save("update ESTATUS set StoryNo = 1, CharaName = 'Mia'; " + Chara, SavedDate(TimeSpan.FromHours(2)));
+        var data = Game.Save("update ESTATUS set StoryNo = 1, CharaName = 'Mia'; " + Game.Chara(), SavedDate(TimeSpan.FromHours(2)));
         using (var game = new Game(data, false))
         {
             var shown = game.Tap("ChangeSceneMain scnTitle scnHome", "wait 3");

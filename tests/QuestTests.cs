@@ -2,15 +2,12 @@ using Xunit;
 
 public class QuestTests
 {
-    private const string NoKills = "insert into ECHARA (CharaCd, Level, Atk, Spd, Rate, Exp, TenseiCnt) values (1, 1, 0, 10, 1, 0, 0);";
-    private const string AllHelpSeen = "OpenTheDoor1_tutorial\ti\t510";
-
     [Fact]
     public void ReportingClearQuestsGivesPrizesAndShowsTheFollowUp()
     {
-        var save = NoKills + Game.Item(1, 1) + Game.Item(1, 2) + Game.Item(1, 3) + Game.Item(1, 4)
+        var save = Game.Chara(1, 0) + Game.Item(1, 1) + Game.Item(1, 2) + Game.Item(1, 3) + Game.Item(1, 4)
             + "insert into EQUEST values (2); insert into EITEM_HISTORY values (1), (2), (3), (4), (1001); update ESTATUS set KasekiKbn = 1;";
-        using (var game = Game.AtHome(save, AllHelpSeen))
+        using (var game = Game.AtHome(save, Game.AllHelpSeen))
         {
             var window = game.Tap("OnVanJiiButton_Clicked");
             Assert.Contains("txtDetail_Title: №101. 1Fのドアをひらけ", window);
@@ -33,7 +30,7 @@ public class QuestTests
             Assert.Equal("3|1", game.Sql("select KasekiKbn, (select count(*) from EQUEST where QuestCd = 4) from ESTATUS"));
         }
 
-        using (var game = Game.AtHome(NoKills, AllHelpSeen, "K_QUEST_1\ti\t1"))
+        using (var game = Game.AtHome(Game.Chara(1, 0), Game.AllHelpSeen, "K_QUEST_1\ti\t1"))
         {
             Assert.Contains("txtDetail_Prize: 報酬：魔法のリンゴ 3コ", game.Tap("OnVanJiiButton_Clicked", "HomeQuestObject#3.Select"));
             game.Tap("OnQuest_ReportButton_Clicked");
@@ -44,7 +41,7 @@ public class QuestTests
     [Fact]
     public void AQuestNotYetClearShowsItsProgressAndCannotBeReported()
     {
-        using (var game = Game.AtHome(NoKills + Game.Item(1, 1), AllHelpSeen))
+        using (var game = Game.AtHome(Game.Chara(1, 0) + Game.Item(1, 1), Game.AllHelpSeen))
         {
             game.Tap("OnVanJiiButton_Clicked");
             var detail = game.Tap("HomeQuestObject#2.Select");

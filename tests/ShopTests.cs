@@ -2,14 +2,10 @@ using Xunit;
 
 public class ShopTests
 {
-    // Atk 0: the battle goes on but kills nothing, so Money only moves by what the test does.
-    private const string NoKills = "insert into ECHARA (CharaCd, Level, Atk, Spd, Rate, Exp, TenseiCnt) values (1, 1, 0, 10, 1, 0, 0);";
-    private const string AllHelpSeen = "OpenTheDoor1_tutorial\ti\t510";
-
     [Fact]
     public void BuyingWithOrAddsItemsAndTakesTheMoney()
     {
-        using (var game = Game.AtHome(NoKills + "update ESTATUS set Money = 3000;", AllHelpSeen))
+        using (var game = Game.AtHome(Game.Chara(1, 0) + "update ESTATUS set Money = 3000;", Game.AllHelpSeen))
         {
             game.Tap("OnItemShopButton_Clicked", "OnItemShop_BuyByOrButton_Clicked");
             Assert.Contains("txtNaiyo: アイテムを選択してください。", game.Tap("OnItemShop_DescriptionDecideButton_Clicked"));
@@ -31,7 +27,7 @@ public class ShopTests
     [Fact]
     public void BuyingWithApplesGivesOrSpacesSlotsAndNoAds()
     {
-        using (var game = Game.AtHome(NoKills + "update ESTATUS set Apple = 160;", AllHelpSeen))
+        using (var game = Game.AtHome(Game.Chara(1, 0) + "update ESTATUS set Apple = 160;", Game.AllHelpSeen))
         {
             game.Tap("OnItemShopButton_Clicked", "OnItemShop_BuyByAppleButton_Clicked", "OnItemShop_DescriptionDecideButton_Clicked");
             game.Tap("OnConfirm_ButtonYes_Clicked");
@@ -56,7 +52,7 @@ public class ShopTests
     [Fact]
     public void ApplePacksAreUnpaidUnlessTheStorePays()
     {
-        using (var game = Game.AtHome(NoKills, AllHelpSeen))
+        using (var game = Game.AtHome(Game.Chara(1, 0), Game.AllHelpSeen))
         {
             game.Tap("OnItemShopButton_Clicked", "OnItemShop_BuyAppleButton_Clicked");
             Assert.Contains("txtNaiyo: 購入に失敗しました。\\n(PaymentDeclined)", game.Tap("OnItemShop_DescriptionDecideButton_Clicked"));
@@ -79,7 +75,7 @@ public class ShopTests
         {
             items += Game.Item(codes[i], 1).Replace("20260101000000", (20260101000000 + i).ToString());
         }
-        using (var game = Game.AtHome(NoKills + items, AllHelpSeen))
+        using (var game = Game.AtHome(Game.Chara(1, 0) + items, Game.AllHelpSeen))
         {
             var list = game.Tap("OnMyHomeButton_Clicked", "OnMyHome_Item_Clicked");
             Assert.Contains("txtPage: 1/2", list);

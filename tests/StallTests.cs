@@ -2,14 +2,11 @@ using Xunit;
 
 public class StallTests
 {
-    private const string NoKills = "insert into ECHARA (CharaCd, Level, Atk, Spd, Rate, Exp, TenseiCnt) values (1, 1, 0, 10, 1, 0, 0);";
-    private const string AllHelpSeen = "OpenTheDoor1_tutorial\ti\t510";
-
     [Fact]
     public void StockingPutsChosenRowsOnASpaceAndCancelTakesThemBack()
     {
         var stock = Game.Item(1, 1) + Game.Item(1, 2) + Game.Item(1, 3) + Game.Item(2000, 1, 2, 2, 50, 0, 1);
-        using (var game = Game.AtHome(NoKills + stock, AllHelpSeen))
+        using (var game = Game.AtHome(Game.Chara(1, 0) + stock, Game.AllHelpSeen))
         {
             game.Tap("OnRotenButton_Clicked");
             Assert.Equal("3", game.Sql("select SalesKbn from ESTATUS"));
@@ -43,7 +40,7 @@ public class StallTests
     {
         // A stone that makes the voltage meter fill eleven times as fast.
         var stock = Game.Item(1, 1, 1, 0, 0, 1) + Game.Item(1, 2, 1, 0, 0, 1) + Game.Item(2000, 1, 5, 11, 10000, 0, 1);
-        using (var game = Game.AtHome(NoKills + stock + "update ESTATUS set SalesKbn = 3;", AllHelpSeen))
+        using (var game = Game.AtHome(Game.Chara(1, 0) + stock + "update ESTATUS set SalesKbn = 3;", Game.AllHelpSeen))
         {
             game.Tap("OnRotenButton_Clicked");
             float before = (float)game.Get("HomeManager#1.objRotenControls.imgVoltage.fillAmount");
@@ -68,7 +65,7 @@ public class StallTests
         {
             stock += Game.Item(2, i, 1, 0, 0, i <= 2 ? 1 : 0);
         }
-        using (var game = Game.AtHome(NoKills + stock + "update ESTATUS set SalesKbn = 3;", AllHelpSeen))
+        using (var game = Game.AtHome(Game.Chara(1, 0) + stock + "update ESTATUS set SalesKbn = 3;", Game.AllHelpSeen))
         {
             game.Tap("OnRotenButton_Clicked", "OnRoten_SaleWakuButton_Clicked 2", "OnRoten_FullButton_Clicked");
             Assert.Equal("2", game.Sql("select count(*) from EITEM where SaleKbn <> 0"));

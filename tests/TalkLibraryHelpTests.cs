@@ -2,8 +2,6 @@ using Xunit;
 
 public class TalkLibraryHelpTests
 {
-    private const string AllHelpSeen = "OpenTheDoor1_tutorial\ti\t510";
-
     [Fact]
     public void OpeningTalkAsksForANameRefusesBadOnesAndStartsPlay()
     {
@@ -38,7 +36,7 @@ public class TalkLibraryHelpTests
     [Fact]
     public void LibraryNamesWhatWasMetAndReplaysScenarios()
     {
-        using (var game = Game.AtHome("update ESTATUS set MaxFloorNo = 2; insert into EITEM_HISTORY values (1); insert into EITEM_HISTORY values (1001); insert into ESENARIO values (1);", AllHelpSeen))
+        using (var game = Game.AtHome("update ESTATUS set MaxFloorNo = 2; insert into EITEM_HISTORY values (1); insert into EITEM_HISTORY values (1001); insert into ESENARIO values (1);", Game.AllHelpSeen))
         {
             var items = game.Tap("OnLibraryButton_Clicked", "OnLibray_ItemButton_Clicked");
             Assert.Contains("txtTop: スライムゼリー", items);
