@@ -9,8 +9,6 @@ namespace UnityEngine.Purchasing
     public enum ProductType
     {
         Consumable = 0,
-        NonConsumable = 1,
-        Subscription = 2,
     }
 
     public enum PurchaseProcessingResult

@@ -27,8 +27,6 @@ namespace UnityEngine
 
         public Component[] GetComponents(Type type) { return _GameObject.GetComponents(type); }
 
-        public void SendMessage(string methodName, object value) { _GameObject.SendMessage(methodName, value); }
-
         internal override void DestroyNow()
         {
             if (destroyed)
@@ -84,11 +82,6 @@ namespace UnityEngine
             {
                 routine.Stop();
             }
-        }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this);
         }
 
         /// <summary>Calls the named method after time seconds of game time.</summary>

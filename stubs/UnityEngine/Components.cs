@@ -75,9 +75,10 @@ namespace UnityEngine
             return new AnimatorStateInfo { fullPathHash = hash };
         }
 
-        public float normalizedTime { get; private set; }
+        private float _NormalizedTime;
 
-        public void Play(int stateNameHash, int layer, float normalizedTime) { this.normalizedTime = normalizedTime; }
+        /// <summary>Restarts the state at the given time; nothing is animated.</summary>
+        public void Play(int stateNameHash, int layer, float normalizedTime) { _NormalizedTime = normalizedTime; }
     }
 
     public class ParticleSystem : Component

@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        public const float FrameTime = 1f / 60f;
+        private const float FrameTime = 1f / 60f;
 
         private static readonly List<MonoBehaviour> _Behaviours = new List<MonoBehaviour>();
         private static readonly List<MonoBehaviour> _PendingAwake = new List<MonoBehaviour>();
@@ -39,10 +39,10 @@ namespace UnityEngine
             public float time;
         }
 
-        public static int frameCount { get; private set; }
-        public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float timeScale { get; set; } = 1f;
+        internal static int frameCount { get; private set; }
+        internal static float time { get; private set; }
+        internal static float unscaledTime { get; private set; }
+        internal static float timeScale { get; set; } = 1f;
         internal static float deltaTime { get { return _InFixedStep ? 0.02f : FrameTime * timeScale; } }
 
         /// <summary>Set by Application.Quit; the host then ends the run.</summary>
@@ -52,7 +52,7 @@ namespace UnityEngine
         public static TextWriter log { get; set; } = Console.Out;
 
         /// <summary>The device's data folder: DATA_PATH, or ./data.</summary>
-        public static string dataPath
+        internal static string dataPath
         {
             get
             {

@@ -24,8 +24,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { _Data = data; }
 
         public string name { get { return _Data?.name; } }
-
-        public bool isLoaded { get { return _Data != null && Engine.scenes.Contains(_Data); } }
     }
 
     public static class SceneManager
