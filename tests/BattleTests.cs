@@ -28,6 +28,23 @@ public class BattleTests
                 }
             }
 
+            // A number that is fading out is drawn with its fading alpha.
+            bool seenFading = false;
+            for (int i = 0; i < 100 && !seenFading; i++)
+            {
+                game.Tap("wait 0.05");
+                foreach (var popup in ((IEnumerable)game.Get("HomeManager#1.objBattleControls.objDamages")).Cast<object>())
+                {
+                    var drawn = (System.Array)Game.Member(popup, "txtDamage.renderedVertices");
+                    if (drawn.Length > 0 && (float)Game.Member(popup, "GradientionTopColor.a") < 0.7f)
+                    {
+                        Assert.True((byte)Game.Member(drawn.GetValue(0), "color.a") < 200);
+                        seenFading = true;
+                    }
+                }
+            }
+            Assert.True(seenFading);
+
             Assert.Contains("txtBattleWindow: タップパネルをひらく", game.Tap("OnBattleWindowButton_Clicked"));
             Assert.False((bool)game.Get("HomeManager#1.objBattleControls.objBattleWindow.activeSelf"));
             Assert.Contains("txtBattleWindow: タップパネルをとじる", game.Tap("OnBattleWindowButton_Clicked"));

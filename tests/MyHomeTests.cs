@@ -5,14 +5,14 @@ public class MyHomeTests
     [Fact]
     public void StatusShowsTheCharacterAndOpensTheFirstSlotKeepingWonSlots()
     {
-        using (var game = Game.AtHome(Game.Chara(2, 0, 30) + "update ESTATUS set KasekiKbn = 2;", Game.AllHelpSeen))
+        using (var game = Game.AtHome(Game.Chara(2, 0, 30) + Game.Item(1500, 1) + "update ESTATUS set KasekiKbn = 2;", Game.AllHelpSeen))
         {
             var status = game.Tap("OnMyHomeButton_Clicked");
             Assert.Contains("txtName: Mia", status);
             Assert.Contains("txtLv: Lv. 2", status);
             Assert.Contains("txtExp: あと 120", status);
             Assert.Contains("txtAtk: 0", status);
-            Assert.Contains("txtRate_Exp: 経験値 100%", status);
+            Assert.Contains("txtRate_Exp: 経験値 120%", status);
             Assert.Equal("3", game.Sql("select KasekiKbn from ESTATUS"));
             Assert.False((bool)game.Get("KasekiItemObject#1.objLock.activeSelf"));
             Assert.False((bool)game.Get("KasekiItemObject#2.objLock.activeSelf"));

@@ -121,6 +121,7 @@ public class NostalgiaTests
         Assert.Equal(1, first.GetPartsIndex(1, 1));
         Assert.Equal(0, first.GetPartsIndex(0, 0));
         Assert.Equal(1, map.GetCell(new Point2(1, 0)).GetPartsIndex(0, 0));
+        Assert.Equal(new Vector2(48, 64), wolf.IndexToPos(first.GetPartsIndex(1, 0), 1, 0, Point2.zero));
 
         map.PutTile(new Point2(0, 1), wolf, 0, Point2.zero, true, false, false);
         map.PutTile(new Point2(1, 1), wolf, 0, Point2.zero, true, false, false);
@@ -133,6 +134,7 @@ public class NostalgiaTests
         Assert.True(map.RemoveTile(new Point2(1, 0), false));
         Assert.Null(map.GetCell(new Point2(1, 0)));
         Assert.Equal(2, first.GetPartsIndex(1, 0));
+        Assert.Equal(new Vector2(48, 32), wolf.IndexToPos(first.GetPartsIndex(1, 0), 1, 0, Point2.zero));
         Assert.False(map.RemoveTile(new Point2(5, 5), false));
         Object.DestroyImmediate(map.gameObject);
     }

@@ -100,9 +100,11 @@ public class OfflineAdsOptionsTests
             Assert.True((bool)game.Get("CommonManager#1.IsSkipEffect"));
             game.Tap("ChangeSceneMain scnTitle scnHome", "wait 2", "OnOptionButton_Clicked");
             Assert.Equal(0.2f, game.Get("HomeManager#1.objOptionControls.slEffect.value"));
+            game.Tap("Slider#1.set_value 0.1", "OnOptionSlider_BgmVolumeChanged", "Slider#2.set_value 0.9", "OnOptionSlider_EffectVolumeChanged");
             Assert.Contains("txtNaiyo: ゲームをおわりますか？", game.Tap("OnOption_QuitButtonClicked"));
             game.Tap("OnConfirm_ButtonYes_Clicked");
             Assert.False(game.Running);
+            Assert.Equal("0.1|0.9", game.Sql("select BgmVolume, SeVolume from ESTATUS"));
         }
     }
 

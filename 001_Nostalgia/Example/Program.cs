@@ -48,7 +48,8 @@ namespace NostalgiaExample
                 }
                 var mesh = chunk.cachedMesh;
                 Console.WriteLine(child.name + ": " + chunk.cellCount + " cells, " + mesh.vertices.Length + " vertices, " + mesh.triangles.Length / 3 + " triangles");
-                for (int i = 0; i < 4 && i < mesh.uv.Length; i++)
+                // Vertices 4-7: the upper left quarter of water (0,1), joined up/down.
+                for (int i = 4; i < 8 && i < mesh.uv.Length; i++)
                 {
                     Console.WriteLine("uv[" + i + "] = (" + mesh.uv[i].x.ToString("0.000") + ", " + mesh.uv[i].y.ToString("0.000") + ")");
                 }

@@ -41,7 +41,8 @@ namespace Nostalgia
 
         /// <summary>
         /// Top-left texel of quarter (x, y) of a part; partsIndex -1 is a whole plain tile.
-        /// Wolf stacks its five parts as whole tiles; VX takes corners (0), horizontal (1) and
+        /// Wolf stacks its five parts as whole tiles, top to bottom: alone, joined up/down, joined
+        /// sideways, inner corner, filled; VX takes corners (0), horizontal (1) and
         /// vertical (2) edges and the centre (4) from its lower 2x2 block and inner corners (3)
         /// from its upper right tile.
         /// </summary>
@@ -51,7 +52,8 @@ namespace Nostalgia
             switch (type)
             {
                 case Type.AutoFloorWolf:
-                    return position + new Vector2(x * half, partsIndex * size + y * half);
+                    int row = partsIndex == 1 ? 2 : (partsIndex == 2 ? 1 : partsIndex);
+                    return position + new Vector2(x * half, row * size + y * half);
                 case Type.AutoFloorVX:
                     int px, py;
                     switch (partsIndex)

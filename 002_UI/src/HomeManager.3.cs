@@ -403,12 +403,12 @@ public partial class HomeManager : ManagerBase
     private void ShowRates()
     {
         // Rates stored as fractions are shown as percentages, so 1.5 is displayed as "150%".
-        this.objMyHomeControls.txtRate_Exp.text = "経験値 " + (100f * this.myTStatus.ExpRate).ToString() + "%";
+        this.objMyHomeControls.txtRate_Exp.text = "経験値 " + (100f * this.myTStatus.ExpRate).ToString("G7") + "%";
         this.objMyHomeControls.txtRate_Drop.text = "ドロップ " + this.myTStatus.ItemDropRate.ToString("#0.0") + "倍";
-        this.objMyHomeControls.txtRate_Or.text = "入手オル " + (100f * this.myTStatus.OrRate).ToString() + "%";
+        this.objMyHomeControls.txtRate_Or.text = "入手オル " + (100f * this.myTStatus.OrRate).ToString("G7") + "%";
         this.objMyHomeControls.txtRate_Renkin.text = "錬金成功率+" + (this.myTStatus.SuccessRate * 100.0f).ToString("#0.0") + "％";
         this.objMyHomeControls.txtRate_SaleSpd.text = "販売速度 " + this.myTStatus.SaleRate.ToString("#0.0") + "倍";
-        this.objMyHomeControls.txtRate_SalePrice.text = "販売価格 " + (100f * this.myTStatus.PriceRate).ToString() + "%";
+        this.objMyHomeControls.txtRate_SalePrice.text = "販売価格 " + (100f * this.myTStatus.PriceRate).ToString("G7") + "%";
     }
 
     /// <summary>

@@ -1091,7 +1091,7 @@ public partial class HomeManager : ManagerBase
         PlayerPrefs.Save();
 
         SetHomeEffect();
-        UpdateData(myStatus);
+        myDBManager.UpdateRecord(myStatus);
     }
 
     private void SetHomeEffect()

@@ -1,6 +1,6 @@
-// Stand-in for UnityEngine.UI and EventSystems. The plain renderer: when a Text's text changes it
-// builds a quad (four vertices) per character at the end of the frame and passes them through each
-// enabled BaseMeshEffect on the same object.
+// Stand-in for UnityEngine.UI and EventSystems. The plain renderer: when a Text's text or a mesh
+// effect's colour changes it builds a quad (four vertices) per character at the end of the frame
+// and passes them through each enabled BaseMeshEffect on the same object.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -43,7 +43,22 @@ namespace UnityEngine.UI
 
     public class Shadow : BaseMeshEffect
     {
-        public Color effectColor { get; set; } = new Color(0f, 0f, 0f, 0.5f);
+        private Color _EffectColor = new Color(0f, 0f, 0f, 0.5f);
+
+        /// <summary>Setting it redraws the graphic on the same object, as Unity does.</summary>
+        public Color effectColor
+        {
+            get { return _EffectColor; }
+            set
+            {
+                _EffectColor = value;
+                var graphic = GetComponent<Graphic>();
+                if (graphic != null)
+                {
+                    Engine.MarkDirty(graphic);
+                }
+            }
+        }
 
         /// <summary>Plain: the shadow copy of the vertices is not drawn.</summary>
         public override void ModifyMesh(VertexHelper vh) { }
