@@ -126,6 +126,17 @@ public class BattleTests
             game.Tap("OnConfirm_ButtonOk_Clicked", "wait 4");
             Assert.Matches("コウモリ|ゴーレム|ガーゴイル", (string)game.Get("HomeManager#1.targetMonster.recRMONSTER.MonsterNm"));
         }
+
+        using (var game = Game.AtHome("update ESTATUS set NowFloorNo = 4, MaxFloorNo = 4; " + Game.Chara(1, 100000000)))
+        {
+            Assert.Matches("vs あかい(ゴブリン|オーク)", game.Tap("wait 2"));
+            game.Tap("OnBattle_DoorButton_Clicked");
+            Assert.Contains("txtSerif: まだ上があるぞ……！", game.Tap("OnConfirmButton_AutoBattle_Clicked", "wait 10"));
+            Assert.Contains("txtNaiyo: 5Fにとうちゃくしました！", game.Tap("OnTalking_Clicked", "wait 2", "OnTalking_Clicked", "wait 2"));
+            Assert.Equal("5|5|5", game.Sql("select NowFloorNo, MaxFloorNo, (select max(SenarioCd) from ESENARIO) from ESTATUS"));
+            game.Tap("OnConfirm_ButtonOk_Clicked", "wait 4");
+            Assert.Matches("あかい(スケルトン|ゾンビ)", (string)game.Get("HomeManager#1.targetMonster.recRMONSTER.MonsterNm"));
+        }
     }
 
     [Fact]

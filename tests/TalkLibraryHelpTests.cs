@@ -40,7 +40,7 @@ public class TalkLibraryHelpTests
         {
             var items = game.Tap("OnLibraryButton_Clicked", "OnLibray_ItemButton_Clicked");
             Assert.Contains("txtTop: スライムゼリー", items);
-            Assert.Contains("txtBottom1: 入手先:スライムのドロップ", items);
+            Assert.Contains("txtBottom1: 入手先:ひかりのデーモンのドロップ", items);
             Assert.Contains("txtTop: ？？？？？", items);
             Assert.Contains("txtTop: 錬金の粉", items);
             Assert.DoesNotContain("コウモリの羽", items);
@@ -51,6 +51,7 @@ public class TalkLibraryHelpTests
             Assert.Contains("txtBottom1: ？？？？？をドロップ", monsters);
             Assert.DoesNotContain("ミノタウロス", monsters);
             Assert.Equal("？？？？？", game.Get("HomeItemObject#5.txtTop.text"));
+            Assert.Equal("No.2", game.Get("HomeItemObject#2.txtHoldNum.text"));
 
             var scenarios = game.Tap("OnLibray_SenarioButton_Clicked");
             Assert.Contains("txtTop: 1階クリアシナリオ", scenarios);

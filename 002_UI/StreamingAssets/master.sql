@@ -166,6 +166,25 @@ INSERT INTO RMONSTER (MonsterCd, MonsterNo, MonsterNm, MonsterKbn, FloorNo1, Flo
     (7, 7, 'ドラゴン', 1, 99, 0, 0, 0, 5000, 1.6, 0, 500, 900, 4, 200),
     (8, 8, 'ゴースト', 1, 99, 0, 0, 0, 6000, 1.6, 0, 600, 1000, 3, 200);
 
+-- Floors 4-98: two monsters a floor (MonsterCd 9-198), a colour and a kind each; stats rise with
+-- the floor from the floor-3 values towards the floor-99 ones, drops cycle through the materials.
+INSERT INTO RMONSTER (MonsterCd, MonsterNo, MonsterNm, MonsterKbn, FloorNo1, FloorNo2, FloorNo3, FloorNo4, HP, Scale, YDelta, Coin, Exp, ItemCd, Def)
+WITH RECURSIVE
+    floor(f) AS (SELECT 4 UNION ALL SELECT f + 1 FROM floor WHERE f < 98),
+    pair(k) AS (VALUES (0), (1)),
+    color(c, nm) AS (VALUES (0, 'あかい'), (1, 'あおい'), (2, 'みどりの'), (3, 'きいろい'), (4, 'くろい'),
+        (5, 'しろい'), (6, 'ぎんの'), (7, 'きんの'), (8, 'やみの'), (9, 'ひかりの')),
+    kind(n, nm) AS (VALUES (0, 'ゴブリン'), (1, 'オーク'), (2, 'スケルトン'), (3, 'ゾンビ'), (4, 'ハーピー'),
+        (5, 'リザード'), (6, 'コボルト'), (7, 'トロル'), (8, 'マミー'), (9, 'ウルフ'), (10, 'スパイダー'),
+        (11, 'キメラ'), (12, 'サラマンダー'), (13, 'グリフォン'), (14, 'ケルベロス'), (15, 'ヒドラ'),
+        (16, 'リッチ'), (17, 'デーモン'), (18, 'ナーガ'))
+SELECT 9 + (f - 4) * 2 + k, 9 + (f - 4) * 2 + k, color.nm || kind.nm, 1, f, 0, 0, 0,
+    250 + 50 * (f - 3) + 50 * k, 1.4, 0, 50 + 5 * (f - 3) + 5 * k, 60 + 9 * (f - 3) + 10 * k,
+    1 + ((f - 4) * 2 + k) % 4, 100 + (f - 3)
+FROM floor, pair, color, kind
+WHERE color.c = ((f - 4) * 2 + k) / 19 AND kind.n = ((f - 4) * 2 + k) % 19
+ORDER BY f, k;
+
 -- Quests: delivery (ItemCd/Num), counters (QuestKbn 1-9 against K_QUEST_n), money (6), item
 -- history (7) and doors (10000 + floor). Money < 0 gives apples, > 0 gives Or.
 INSERT INTO RQUEST (QuestCd, QuestNo, PrevCd, QuestName, Description, Person, ItemCd, Num, Money, PrizeCd, PrizeCnt, AbilityKbn, Ability, QuestKbn, QuestNum, KasekiKbn, SaleKbn) VALUES
@@ -200,12 +219,23 @@ INSERT INTO RSENARIO (SenarioCd, SeqNo, SenarioKbn, StoryNo, CharaCd, Naiyo, Bac
     (101, 2, 3, 100, 1, '#NAME、ありがとう！', 0, 0),
     (101, 3, 4, 100, 0, 'おわり', 0, 0);
 
+-- Scenarios 5-99 clear floors 4-98.
+INSERT INTO RSENARIO (SenarioCd, SeqNo, SenarioKbn, StoryNo, CharaCd, Naiyo, BackKbn, ActionKbn)
+WITH RECURSIVE senario(n) AS (SELECT 5 UNION ALL SELECT n + 1 FROM senario WHERE n < 99)
+SELECT n, 1, 3, n - 1, 3, 'まだ上があるぞ……！', 2, 0 FROM senario
+UNION ALL
+SELECT n, 2, 2, n - 1, 0, '#NAMEは' || n || 'Fへすすんだ。', 0, 0 FROM senario;
+
 INSERT INTO RSENARIO_LIST (SenarioCd, SenarioNm, SenarioNo) VALUES
     (1, 'めざめ', 1),
     (2, '1Fのドア', 2),
     (3, '2Fのドア', 3),
     (4, '3Fのドア', 4),
     (100, 'さいごのドア', 100);
+
+INSERT INTO RSENARIO_LIST (SenarioCd, SenarioNm, SenarioNo)
+WITH RECURSIVE senario(n) AS (SELECT 5 UNION ALL SELECT n + 1 FROM senario WHERE n < 99)
+SELECT n, (n - 1) || 'Fのドア', n FROM senario;
 
 INSERT INTO RSETTING (SettingCd, CompanyUrl, HelpUrl) VALUES
     (1, 'http://localhost/company', 'http://localhost/help');
