@@ -75,11 +75,14 @@ public class BattleTests
     {
         using (var first = Game.AtHome())
         {
-            Assert.False((bool)first.Get("HomeManager#1.objBattleControls.btnFloor.interactable"));
+            Assert.Contains("btnFloor: cannot be pressed", first.Tap("OnBattle_ChangeFloorButton_Clicked"));
+            Assert.Contains("btnEscape: cannot be pressed", first.Tap("OnBattle_EscapeButton_Clicked"));
+            Assert.False((bool)first.Get("HomeManager#1.objConfirmControls.objMain.activeSelf"));
         }
         using (var game = Game.AtHome("update ESTATUS set MaxFloorNo = 3;"))
         {
-            Assert.True((bool)game.Get("HomeManager#1.objBattleControls.btnFloor.interactable"));
+            Assert.Contains("btnDoor: cannot be pressed", game.Tap("OnBattle_DoorButton_Clicked"));
+            Assert.False((bool)game.Get("HomeManager#1.objConfirmControls.objMain.activeSelf"));
             game.Tap("OnBattle_ChangeFloorButton_Clicked");
             Assert.Contains("txtFloor: 3F", game.Tap("OnBattle_ChangeFloorNextButton_Clicked", "OnBattle_ChangeFloorNextButton_Clicked"));
             Assert.Contains("txtFloor: 1F", game.Tap("OnBattle_ChangeFloorNextButton_Clicked"));

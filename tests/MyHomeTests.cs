@@ -79,8 +79,11 @@ public class MyHomeTests
 
         using (var game = Game.AtHome(Game.Chara(1, 0, 30) + materials + "update ESTATUS set Money = 50;", Game.AllHelpSeen))
         {
-            game.Tap("OnMyHomeButton_Clicked", "OnMyHome_Renkin_Clicked", "HomeItemObject#1.OnIncreaseButtonClicked");
-            Assert.False((bool)game.Get("HomeManager#1.objItemListControls.btnRenkin_Decide.interactable"));
+            game.Tap("OnMyHomeButton_Clicked", "OnMyHome_Renkin_Clicked");
+            Assert.Contains("btnRenkin_Decide: cannot be pressed", game.Tap("OnItemListWindow_RenkinDecideButton_Clicked"));
+            game.Tap("HomeItemObject#1.OnIncreaseButtonClicked");
+            Assert.Contains("btnRenkin_Decide: cannot be pressed", game.Tap("OnItemListWindow_RenkinDecideButton_Clicked"));
+            Assert.Equal("50|3", game.Sql("select Money, (select count(*) from EITEM) from ESTATUS"));
         }
     }
 
@@ -90,7 +93,8 @@ public class MyHomeTests
         using (var game = Game.AtHome(Game.Chara(79, 500, 30) + "update ESTATUS set Apple = 1;", Game.AllHelpSeen))
         {
             game.Tap("OnMyHomeButton_Clicked", "OnMyHome_Tensei_Clicked");
-            Assert.False((bool)game.Get("HomeManager#1.objConfirmControls.btnTensei_Decide.interactable"));
+            Assert.Contains("btnTensei_Decide: cannot be pressed", game.Tap("OnMyHome_DoTenseiButton_Clicked"));
+            Assert.Equal("79|0|1", game.Sql("select Level, TenseiCnt, Apple from ECHARA, ESTATUS"));
         }
 
         using (var game = Game.AtHome(Game.Chara(80, 500, 30) + "update ESTATUS set Apple = 1;", Game.AllHelpSeen))

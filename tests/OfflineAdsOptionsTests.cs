@@ -32,7 +32,9 @@ public class OfflineAdsOptionsTests
         using (var game = Game.AtHome(Game.Chara(), fourMinutes))
         {
             Assert.DoesNotContain("txtAt_Time", game.Tap("wait 3"));
+            Assert.Contains("objInfo_AutoBattle: cannot be pressed", game.Tap("OnInformation_AutoBattleButton_Clicked"));
             Assert.Contains(fourMinutes, game.Prefs());
+            Assert.DoesNotContain("K_QUEST_8", game.Prefs());
         }
     }
 
@@ -68,6 +70,11 @@ public class OfflineAdsOptionsTests
         using (var game = Game.AtHome("update ESTATUS set IsSkipAd = 1;", recent))
         {
             Assert.False((bool)game.Get("HomeManager#1.objCommonControls.objInfo_Ads.activeSelf"));
+            Assert.Contains("objInfo_Ads: cannot be pressed", game.Tap("ReadyAds"));
+            Assert.Equal("0", game.Sql("select Apple from ESTATUS"));
+        }
+        using (var game = Game.AtHome("update ESTATUS set IsSkipAd = 1;"))
+        {
             var shown = game.Tap("ReadyAds");
             Assert.DoesNotContain("Ad shown", shown);
             Assert.Contains("txtNaiyo: 魔法のリンゴ１個を入手しました。", shown);
@@ -114,7 +121,12 @@ public class OfflineAdsOptionsTests
         using (var game = Game.AtHome())
         {
             Assert.Contains("txtNaiyo: ゲームをおわりますか？", game.Tap("key Escape"));
-            game.Tap("OnConfirm_ButtonNo_Clicked", "key Escape");
+            game.Tap("OnConfirm_ButtonNo_Clicked");
+            // A frame in which the character attacks skips the key check.
+            for (int i = 0; i < 5 && !(bool)game.Get("HomeManager#1.objConfirmControls.objMain.activeSelf"); i++)
+            {
+                game.Tap("key Escape");
+            }
             var quit = game.Tap("OnConfirm_ButtonYes_Clicked");
             Assert.False(game.Running);
             Assert.DoesNotContain("Saved", quit);

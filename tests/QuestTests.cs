@@ -46,12 +46,12 @@ public class QuestTests
             game.Tap("OnVanJiiButton_Clicked");
             var detail = game.Tap("HomeQuestObject#2.Select");
             Assert.Contains("達成率：1/3", detail);
-            Assert.False((bool)game.Get("HomeManager#1.objQuestControls.btnReport.interactable"));
+            Assert.Contains("btnReport: cannot be pressed", game.Tap("OnQuest_ReportButton_Clicked"));
             Assert.False((bool)game.Get("HomeQuestObject#2.IsCleared"));
 
             detail = game.Tap("HomeQuestObject#1.Select");
             Assert.Contains("txtDetail_Prize: 報酬：1,000オル", detail);
-            Assert.False((bool)game.Get("HomeManager#1.objQuestControls.btnReport.interactable"));
+            Assert.Contains("btnReport: cannot be pressed", game.Tap("OnQuest_ReportButton_Clicked"));
             Assert.Equal("1000|1|0", game.Sql("select Money, (select count(*) from EITEM), (select count(*) from EQUEST) from ESTATUS"));
         }
     }

@@ -36,14 +36,18 @@ public class ShopTests
             game.Tap("HomeItemObject#8.OnSelectButtonClicked", "OnItemShop_DescriptionDecideButton_Clicked", "OnConfirm_ButtonYes_Clicked");
             Assert.Equal("125|1", game.Sql("select Apple, IsSkipAd from ESTATUS"));
             Assert.True(game.Get("CommonManager#1.objBanner") == null);
+            game.Tap("OnItemShop_BuyByOrButton_Clicked", "wait 2", "OnItemShop_BuyByAppleButton_Clicked", "wait 2", "HomeItemObject#8.OnSelectButtonClicked");
+            Assert.Contains("btnDetail_Decide: cannot be pressed", game.Tap("OnItemShop_DescriptionDecideButton_Clicked"));
 
             game.Tap("OnItemListWindow_NextButton_Clicked", "HomeItemObject#1.OnSelectButtonClicked", "OnItemShop_DescriptionDecideButton_Clicked", "OnConfirm_ButtonYes_Clicked");
             Assert.Equal("75|16", game.Sql("select Apple, SalesKbn from ESTATUS"));
             Assert.Contains("txtNaiyo: 魔法のリンゴが足りません。\\n必要個数:100コ", game.Tap("HomeItemObject#3.OnSelectButtonClicked", "OnItemShop_DescriptionDecideButton_Clicked"));
+            game.Tap("OnConfirm_ButtonOk_Clicked");
+            Assert.Contains("btnButtonOk: cannot be pressed", game.Tap("OnConfirm_ButtonOk_Clicked"));
             Assert.Equal("75|0", game.Sql("select Apple, KasekiKbn from ESTATUS"));
 
             // A purchase whose row is no longer chosen fails, and must not block what comes after.
-            game.Tap("OnConfirm_ButtonOk_Clicked", "HomeItemObject#5.OnSelectButtonClicked", "OnItemShop_DescriptionDecideButton_Clicked", "HomeItemObject#5.UnSelect");
+            game.Tap("HomeItemObject#5.OnSelectButtonClicked", "OnItemShop_DescriptionDecideButton_Clicked", "HomeItemObject#5.UnSelect");
             Assert.Contains("txtNaiyo: 購入に失敗しました。", game.Tap("OnConfirm_ButtonYes_Clicked"));
             Assert.Contains("txtTitle: オルでアイテムをかう", game.Tap("OnConfirm_ButtonOk_Clicked", "OnItemShop_BuyByOrButton_Clicked", "wait 2"));
         }

@@ -22,12 +22,13 @@ public class TalkLibraryHelpTests
 
             Assert.Contains("txtBunsyo: こうしてMiaのシュギョーがはじまった。", game.Tap("OnTalking_Clicked", "wait 3"));
             game.Tap("OnTalking_Clicked");
-            Assert.Equal("1|1", game.Sql("select StoryNo, (select count(*) from ESENARIO where SenarioCd = 1) from ESTATUS"));
+            Assert.Contains("objSubWindow_Talk: cannot be pressed", game.Tap("OnTalking_Clicked"));
+            Assert.Equal("1|1", game.Sql("select StoryNo, (select group_concat(SenarioCd) from ESENARIO) from ESTATUS"));
             Assert.True((bool)game.Get("HomeTutorialManager#1.objWindow_Hajimeni.activeSelf"));
 
             game.Tap("HomeTutorialManager#1.OnHelp_HajimeButton_Close_Clicked");
             var started = game.Tap("HomeTutorialManager#1.OnHelp_HelpCloseButton_Clicked", "OnConfirm_ButtonOk_Clicked", "wait 3");
-            Assert.Contains("txtTarget: バトル中！", started);
+            Assert.Contains("txtResult: 経験値:", started);
             Assert.True((bool)game.Get("HomeManager#1.objSubWindow_Battle.activeSelf"));
             Assert.DoesNotContain("Exception", started);
         }

@@ -104,7 +104,8 @@ public sealed class Player
     }
 
     /// <summary>
-    /// 「Method」は最初に見つかった部品、「Type#n.Method」はその型のn番目の部品の公開メソッドを呼ぶ
+    /// 「Method」は最初に見つかった部品、「Type#n.Method」はその型のn番目の部品の公開メソッドを呼ぶ。
+    /// シーンがボタンにつないだハンドラーは、そのボタンが押せる時だけ呼ぶ
     /// </summary>
     private void Call(string target, string[] args)
     {
@@ -127,6 +128,12 @@ public sealed class Player
             if (method == null || --index > 0)
             {
                 continue;
+            }
+            var unpressable = Scenes.Unpressable(component, methodName);
+            if (unpressable != null)
+            {
+                output.WriteLine(unpressable + ": cannot be pressed");
+                return;
             }
             var parameters = method.GetParameters();
             var values = new object[args.Length];

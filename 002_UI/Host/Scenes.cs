@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -9,6 +10,59 @@ using UnityEngine.UI;
 /// </summary>
 public static class Scenes
 {
+    /// <summary>
+    /// シーンが各ボタン（または押せる表示物）につないだハンドラー：「型.メソッド」→ そのボタン
+    /// </summary>
+    private static readonly Dictionary<string, Func<Component, object>> Wired = new Dictionary<string, Func<Component, object>>
+    {
+        { "HomeManager.OnItemShop_DescriptionDecideButton_Clicked", c => Home(c).objItemListControls.btnDetail_Decide },
+        { "HomeManager.OnItemListWindow_RenkinDecideButton_Clicked", c => Home(c).objItemListControls.btnRenkin_Decide },
+        { "HomeManager.OnRoten_FullButton_Clicked", c => Home(c).objItemListControls.btnItemFull },
+        { "HomeManager.OnRoten_ItemCancelButton_Clicked", c => Home(c).objItemListControls.btnItemCancel },
+        { "HomeManager.OnMyHome_DoTenseiButton_Clicked", c => Home(c).objConfirmControls.btnTensei_Decide },
+        { "HomeManager.OnConfirm_ButtonOk_Clicked", c => Home(c).objConfirmControls.btnButtonOk },
+        { "HomeManager.OnConfirm_ButtonYes_Clicked", c => Home(c).objConfirmControls.btnButtonYes },
+        { "HomeManager.OnConfirm_ButtonNo_Clicked", c => Home(c).objConfirmControls.btnButtonNo },
+        { "HomeManager.OnQuest_ReportButton_Clicked", c => Home(c).objQuestControls.btnReport },
+        { "HomeManager.OnTalking_Clicked", c => Home(c).objSubWindow_Talk },
+        { "HomeManager.EndTalk", c => Home(c).objTalkControls.btnSkip },
+        { "HomeManager.OnBattle_DoorButton_Clicked", c => Home(c).objBattleControls.btnDoor },
+        { "HomeManager.OnBattle_ChangeFloorButton_Clicked", c => Home(c).objBattleControls.btnFloor },
+        { "HomeManager.OnBattle_EscapeButton_Clicked", c => Home(c).objBattleControls.btnEscape },
+        { "HomeManager.OnBattle_SkipButton_Clicked", c => Home(c).objBattleControls.btnSkip },
+        { "HomeManager.ReadyAds", c => Home(c).objCommonControls.objInfo_Ads },
+        { "HomeManager.OnInformation_AutoBattleButton_Clicked", c => Home(c).objCommonControls.objInfo_AutoBattle },
+        { "HomeManager.OnInformation_SoldOutButton_Clicked", c => Home(c).objCommonControls.objInfo_SoldOut },
+        { "HomeTutorialManager.OnHelp_PrevButton_Clicked", c => ((HomeTutorialManager)c).btnPrev },
+        { "HomeTutorialManager.OnHelp_NextButton_Clicked", c => ((HomeTutorialManager)c).btnNext },
+        { "HomeItemObject.OnSelectButtonClicked", c => ((HomeItemObject)c).objButton },
+        { "HomeItemObject.OnIncreaseButtonClicked", c => ((HomeItemObject)c).objNumChangeArea },
+        { "HomeItemObject.OnDecreaseButtonClicked", c => ((HomeItemObject)c).objNumChangeArea },
+        { "RotenItemObject.OnMainButtonClicked", c => ((RotenItemObject)c).btnMain },
+        { "HomeQuestObject.Select", c => c.gameObject },
+    };
+
+    /// <summary>
+    /// ハンドラーにつながったボタンが押せなければその名前、押せるかつながっていなければnull
+    /// </summary>
+    public static string Unpressable(Component component, string method)
+    {
+        Func<Component, object> wired;
+        if (!Wired.TryGetValue(component.GetType().Name + "." + method, out wired))
+        {
+            return null;
+        }
+        var button = wired(component);
+        var selectable = button as Selectable;
+        var go = selectable != null ? selectable.gameObject : (GameObject)button;
+        return go.activeInHierarchy && (selectable == null || selectable.interactable) ? null : go.name;
+    }
+
+    private static HomeManager Home(Component c)
+    {
+        return (HomeManager)c;
+    }
+
     public static void Register()
     {
         SceneManager.RegisterScene(CommonFunction.C_SceneName_Common, BuildCommon);
@@ -76,6 +130,11 @@ public static class Scenes
         home.objConfirmControls = new HomeManager.ConfirmControls();
         home.objConfirmControls.objMain = Inspector.Placeholder("objMain", homeObject);
         Inspector.Fill(home.objConfirmControls, home.objConfirmControls.objMain);
+        var confirm = home.objConfirmControls;
+        Parent(confirm.btnButtonYes, confirm.objButtonYes);
+        Parent(confirm.btnButtonNo, confirm.objButtonNo);
+        Parent(confirm.btnButtonOk, confirm.objButtonOk);
+        Parent(confirm.btnTensei_Decide, confirm.objTenseiWindow);
         Inspector.Fill(home, homeObject);
 
         // ちびキャラ：会話と戦闘で使うキャラ
@@ -122,6 +181,8 @@ public static class Scenes
         UnityEngine.Object.DestroyImmediate(help.objPrefab);
         help.objPrefab = Prefab<HomeTutorialManager>("HomeTutorialManager");
         var tutorial = help.objPrefab.GetComponent<HomeTutorialManager>();
+        Parent(tutorial.btnPrev, tutorial.objWindow_Help);
+        Parent(tutorial.btnNext, tutorial.objWindow_Help);
         foreach (var field in typeof(HomeTutorialManager).GetFields())
         {
             if (field.Name.StartsWith("objContents_"))
@@ -182,6 +243,14 @@ public static class Scenes
         ending.objRollStaPos.transform.localPosition = new Vector3(0f, -10f, 0f);
         ending.objRollEndPos.transform.localPosition = new Vector3(0f, 10f, 0f);
         ending.objCharacters = Objects("objCharacters", canvas, 2);
+    }
+
+    /// <summary>
+    /// ボタンを、それを隠すウィンドウの下に置く
+    /// </summary>
+    private static void Parent(Component button, GameObject window)
+    {
+        button.transform.SetParent(window.transform, false);
     }
 
     private static T Group<T>(GameObject owner) where T : new()
