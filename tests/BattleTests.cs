@@ -18,7 +18,8 @@ public class BattleTests
             Assert.NotEqual("0", game.Sql("select count(*) from EITEM where ItemCd in (1, 2)"));
             Assert.NotEqual("0", game.Sql("select count(*) from EITEM_HISTORY where ItemCd in (1, 2)"));
 
-            foreach (var popup in ((IEnumerable)game.Get("HomeManager#1.objBattleControls.objDamages")).Cast<object>())
+            var popups = ((IEnumerable)game.Get("HomeManager#1.objBattleControls.objDamages")).Cast<object>().ToList();
+            foreach (var popup in popups)
             {
                 var shown = (string)Game.Member(popup, "tmpDamage");
                 if (!string.IsNullOrEmpty(shown))
@@ -33,7 +34,7 @@ public class BattleTests
             for (int i = 0; i < 100 && !seenFading; i++)
             {
                 game.Tap("wait 0.05");
-                foreach (var popup in ((IEnumerable)game.Get("HomeManager#1.objBattleControls.objDamages")).Cast<object>())
+                foreach (var popup in popups)
                 {
                     var drawn = (System.Array)Game.Member(popup, "txtDamage.renderedVertices");
                     if (drawn.Length > 0 && (float)Game.Member(popup, "GradientionTopColor.a") < 0.7f)
