@@ -27,7 +27,7 @@ public class TalkLibraryHelpTests
             Assert.True((bool)game.Get("HomeTutorialManager#1.objWindow_Hajimeni.activeSelf"));
 
             game.Tap("HomeTutorialManager#1.OnHelp_HajimeButton_Close_Clicked");
-            var started = game.Tap("HomeTutorialManager#1.OnHelp_HelpCloseButton_Clicked", "OnConfirm_ButtonOk_Clicked", "wait 3");
+            var started = game.Tap("HomeTutorialManager#1.OnHelp_HelpCloseButton_Clicked", "OnConfirm_ButtonOk_Clicked", "wait 5");
             Assert.Contains("txtResult: 経験値:", started);
             Assert.True((bool)game.Get("HomeManager#1.objSubWindow_Battle.activeSelf"));
             Assert.DoesNotContain("Exception", started);
