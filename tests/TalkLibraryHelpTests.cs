@@ -37,19 +37,23 @@ public class TalkLibraryHelpTests
     [Fact]
     public void LibraryNamesWhatWasMetAndReplaysScenarios()
     {
-        using (var game = Game.AtHome("update ESTATUS set MaxFloorNo = 2; insert into EITEM_HISTORY values (1); insert into EITEM_HISTORY values (1001); insert into ESENARIO values (1);", Game.AllHelpSeen))
+        using (var game = Game.AtHome("update ESTATUS set MaxFloorNo = 2; insert into EITEM_HISTORY values (1); insert into EITEM_HISTORY values (4); insert into EITEM_HISTORY values (1001); insert into ESENARIO values (1);", Game.AllHelpSeen))
         {
             var items = game.Tap("OnLibraryButton_Clicked", "OnLibray_ItemButton_Clicked");
             Assert.Contains("txtTop: スライムゼリー", items);
-            Assert.Contains("txtBottom1: 入手先:ひかりのデーモンのドロップ", items);
+            Assert.Contains("txtBottom1: 入手先:スライムのドロップ", items);
+            Assert.Contains("txtDetail_Desc: 1階に出現するスライムから入手可能", items);
+            Assert.Equal("スライムゼリー", game.Get("HomeItemObject#1.txtTop.text"));
+            Assert.Equal("ドラゴンの鱗", game.Get("HomeItemObject#7.txtTop.text"));
             Assert.Contains("txtTop: ？？？？？", items);
-            Assert.Contains("txtTop: 錬金の粉", items);
             Assert.DoesNotContain("コウモリの羽", items);
-            Assert.Contains("txtBottom1: 入手先:錬金またはクエスト", game.Tap("OnItemListWindow_NextButton_Clicked"));
+            Assert.Contains("txtBottom1: 入手先:錬金またはクエスト", game.Tap("OnItemListWindow_PrevButton_Clicked", "OnItemListWindow_PrevButton_Clicked", "OnItemListWindow_PrevButton_Clicked"));
+            Assert.Contains("txtTop: 錬金の粉", game.Tap("OnItemListWindow_PrevButton_Clicked"));
 
             var monsters = game.Tap("OnLibray_MonsterButton_Clicked");
             Assert.Contains("txtTop: ガーゴイル", monsters);
             Assert.Contains("txtBottom1: ？？？？？をドロップ", monsters);
+            Assert.Contains("txtDetail_Desc: 1階に出現 / スライムゼリーをドロップ", monsters);
             Assert.DoesNotContain("ミノタウロス", monsters);
             Assert.Equal("？？？？？", game.Get("HomeItemObject#5.txtTop.text"));
             Assert.Equal("No.2", game.Get("HomeItemObject#2.txtHoldNum.text"));

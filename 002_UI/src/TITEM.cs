@@ -33,7 +33,7 @@ public class TITEM : System.IComparable<TITEM>
             }
         }
         
-        if(this.RMonter == null && this.RItem != null && other.RItem != null)
+        if(this.RItem != null && other.RItem != null)
         {
             if(this.RItem.ItemNo > other.RItem.ItemNo)
             {
