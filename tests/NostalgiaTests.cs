@@ -40,6 +40,9 @@ public class NostalgiaTests
         Assert.Equal(5, Cell.GetPartsIndex(id, 1, 1));
         Assert.Equal(3, Cell.GetPartsIndex(id, 1, 0));
         Assert.Equal(0, Cell.GetPartsIndex(id, 0, 0));
+        id = Cell.SetPartsIndex(id, 1, 1, 2);
+        Assert.Equal(2, Cell.GetPartsIndex(id, 1, 1));
+        Assert.Equal(3, Cell.GetPartsIndex(id, 1, 0));
         Assert.Equal(7, Cell.GetPartsIndex(Cell.SetPartsIndex(0, 0, 1, 15), 0, 1));
     }
 

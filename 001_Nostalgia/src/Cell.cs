@@ -107,9 +107,8 @@ namespace Nostalgia
         public static int SetPartsIndex(int partsID, int x, int y, int index)
         {
             int bit = x + y * 2;
-            // OR only adds bits; if that quarter already holds a value the result is mixed, so the
-            // slot must be zero first.
-            partsID |= index << (bit * 3);
+            // The quarter's 3 bits are cleared first, so a new index replaces the one held there.
+            partsID = (partsID & ~(0x7 << (bit * 3))) | (index << (bit * 3));
             return partsID;
         }
 
