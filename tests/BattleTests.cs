@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class BattleTests
@@ -166,6 +167,21 @@ public class BattleTests
             game.Tap("OnInformation_AtBattleCloseButton_Clicked");
             Assert.False((bool)game.Get("HomeManager#1.objSubWindow_AutoBattle.activeSelf"));
         }
+
+        // Floor 3's monsters (250 and 300 HP, Def 100) take a tenth off each hit also from a
+        // character with no defence-down stone: Atk 250 then needs two hits for either, Atk 280
+        // one for the first, so it beats more.
+        var kills = new long[2];
+        for (int i = 0; i < 2; i++)
+        {
+            using (var game = Game.AtHome(Game.Chara(1, 250 + 30 * i) + "update ESTATUS set Apple = 1, NowFloorNo = 3, MaxFloorNo = 3;"))
+            {
+                game.Tap("OnBattle_SkipButton_Clicked");
+                var tally = game.Tap("OnConfirm_ButtonYes_Clicked", "wait 2");
+                kills[i] = long.Parse(Regex.Match(tally, "txtAt_MonsterCnt: (\\d+)").Groups[1].Value);
+            }
+        }
+        Assert.True(kills[0] < kills[1]);
     }
 
     [Fact]

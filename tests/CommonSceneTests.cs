@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -23,6 +24,21 @@ public class CommonSceneTests
             Assert.DoesNotContain("Insert Table", again.Output());
             Assert.Equal("1", again.Sql("select count(*) from ESTATUS"));
         }
+
+        // A device whose culture writes a decimal comma saves the volumes as numbers all the same.
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            using (var game = new Game(null, false))
+            {
+                Assert.Equal("1|1.0|0.6", game.Sql("select StatusCd, BgmVolume, SeVolume from ESTATUS"));
+            }
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
@@ -36,6 +52,16 @@ public class CommonSceneTests
         {
             Assert.Contains("■Insert Column : ESTATUS/IsCleared", game.Output());
             Assert.Equal("5000|2|0", game.Sql("select Money, NowFloorNo, IsCleared from ESTATUS"));
+        }
+
+        // A save from before floors and names: the added name column stays empty and the first
+        // floor is saved all the same.
+        data = Game.NewDataPath();
+        Game.Sqlite(Path.Combine(data, "save.db"), "create table ESTATUS (StatusCd INTEGER, Money INTEGER, Apple INTEGER, StoryNo INTEGER, BgmVolume REAL, SeVolume REAL, IsSkipAd INTEGER, KasekiKbn INTEGER, SalesKbn INTEGER, IsCleared INTEGER, PRIMARY KEY(StatusCd)); insert into ESTATUS values (1, 5000, 2, 1, 1.0, 0.6, 0, 1, 3, 0);");
+        File.WriteAllText(Path.Combine(data, "PlayerPrefs.txt"), "OpenTheDoor1_init\ti\t1\n");
+        using (var game = new Game(data, false))
+        {
+            Assert.Equal("5000|1|1|", game.Sql("select Money, NowFloorNo, MaxFloorNo, CharaName from ESTATUS"));
         }
     }
 

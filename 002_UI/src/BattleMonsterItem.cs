@@ -61,6 +61,7 @@ public class BattleMonsterItem : MonoBehaviour {
         {
             imgMonster.color = Color.black;
         }
+        wCrn = null;
     }
 
 	// Update is called once per frame
@@ -107,6 +108,7 @@ public class BattleMonsterItem : MonoBehaviour {
         if (wCrn != null)
         {
             StopCoroutine(wCrn);
+            wCrn = null;
             // A cancelled flash leaves the sprite fully transparent rather than black.
             imgMonster.color = new Color(0f, 0f, 0f, 0f);
         }

@@ -46,15 +46,14 @@ public class BgmManager : MonoBehaviour {
 		if(bgmNo == CommonFunction.BgmNo.none){
 			return;
 		}
-		playingBgmNo = bgmNo;
-
 		// The enum's integer value is the list index, so its order must match fileList.
 		int no = (int)bgmNo;
 		
-		// Before Start has built the list, calls return here without playing.
+		// Before Start has built the list, calls return here without playing or recording the track.
 		if(fileList == null || fileList.Count == 0 || no >= fileList.Count){
 			return;
 		}
+		playingBgmNo = bgmNo;
 		
 		soundObj.clip = Resources.Load<AudioClip>("bgm/" + fileList[no]);
 		soundObj.Play();
@@ -82,6 +81,7 @@ public class BgmManager : MonoBehaviour {
 		}
 		if(isFeedOuting){
 			iTween.Stop(gameObject);
+			CancelInvoke("PlayAfterFeedOut");
 		}
 
 		isFeedOuting = true;

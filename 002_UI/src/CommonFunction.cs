@@ -912,7 +912,8 @@ public class CommonFunction
         return CreateSql_Where(itemCdList, "ItemCd");
     }
     /// <summary>
-    /// Joins key = value terms with " or ". Values are numbers, written without quotes.
+    /// Joins key = value terms with " or ". Values are numbers, written without quotes. An empty
+    /// list gives an empty string.
     /// </summary>
     public static string CreateSql_Where(List<int> itemCdList, string keyName)
     {
@@ -925,7 +926,7 @@ public class CommonFunction
             sbWhere.Append(" " + keyName + " = " + itemCdList[i].ToString() + " ");
         }
 
-        return " where " + sbWhere.ToString();
+        return sbWhere.Length == 0 ? string.Empty : " where " + sbWhere.ToString();
     }
     public static string CreateSql_Where(List<long> itemCdList, string keyName)
     {
@@ -938,7 +939,7 @@ public class CommonFunction
             sbWhere.Append(" " + keyName + " = " + itemCdList[i].ToString() + " ");
         }
 
-        return " where " + sbWhere.ToString();
+        return sbWhere.Length == 0 ? string.Empty : " where " + sbWhere.ToString();
     }
     #endregion
 

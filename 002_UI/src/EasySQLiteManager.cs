@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.IO;
+using System.Globalization;
 using System.Linq;
 
 public class EasySQLiteManager : MonoBehaviour {
@@ -215,11 +216,9 @@ public class EasySQLiteManager : MonoBehaviour {
                     values.Append(",");
                     break;
                 default:
-                    // Other types are written through their ToString output with no quoting, so
-                    // numbers follow the current culture's format. For example 1.5f could become
-                    // "1,5" under a culture with a comma decimal separator, which SQLite parses as
-                    // two values.
-                    values.Append(fields[i].GetValue(model));
+                    // Other types are written unquoted in the invariant culture's format, so 1.5f
+                    // stays "1.5" under a culture with a comma decimal separator.
+                    values.Append(Convert.ToString(fields[i].GetValue(model), CultureInfo.InvariantCulture));
                     values.Append(",");
                     break;
             }
@@ -278,7 +277,7 @@ public class EasySQLiteManager : MonoBehaviour {
                         values.Append(",");
                         break;
                     default:
-                        values.Append(fields[i].GetValue(model));
+                        values.Append(Convert.ToString(fields[i].GetValue(model), CultureInfo.InvariantCulture));
                         values.Append(",");
                         break;
                 }
@@ -325,9 +324,8 @@ public class EasySQLiteManager : MonoBehaviour {
             switch (type)
             {
                 case TypeCode.String:
-                    // ToString is called on the value directly, so a null string field throws
-                    // here, unlike Insert, which writes an empty string.
-                    var strValue = fields[i].GetValue(model).ToString().Replace("'", "''");
+                    // A null string field is written as an empty string, as Insert does.
+                    var strValue = Convert.ToString(fields[i].GetValue(model)).Replace("'", "''");
                     setall.Append(fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = '" + strValue + "',");
                     if (primary != null)
                     {
@@ -356,7 +354,7 @@ public class EasySQLiteManager : MonoBehaviour {
                     }
                     break;
                 default:
-                    setall.Append(fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = " + fields[i].GetValue(model) + ",");
+                    setall.Append(fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = " + Convert.ToString(fields[i].GetValue(model), CultureInfo.InvariantCulture) + ",");
                     if (primary != null)
                     {
                         sets += " where " + fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = " + fields[i].GetValue(model);
@@ -379,9 +377,8 @@ public class EasySQLiteManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Key values are appended without quotes for every type, so a string key yields unquoted text
-    /// in the WHERE clause. If no property has a key attribute, the statement is "DELETE FROM T"
-    /// and removes every row.
+    /// String key values are quoted and escaped; other key values are written unquoted. If no
+    /// property has a key attribute, the statement is "DELETE FROM T" and removes every row.
     /// </summary>
     public void Delete<T>(T model)
     {
@@ -392,17 +389,18 @@ public class EasySQLiteManager : MonoBehaviour {
             var primary = Attribute.GetCustomAttribute(model.GetType().GetProperty(fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1)), typeof(PrimaryKey)) as PrimaryKey;
             var primary2 = Attribute.GetCustomAttribute(model.GetType().GetProperty(fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1)), typeof(PrimaryKey2)) as PrimaryKey2;
             var primary3 = Attribute.GetCustomAttribute(model.GetType().GetProperty(fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1)), typeof(PrimaryKey3)) as PrimaryKey3;
+            var value = Type.GetTypeCode(fields[i].FieldType) == TypeCode.String ? "'" + Convert.ToString(fields[i].GetValue(model)).Replace("'", "''") + "'" : Convert.ToString(fields[i].GetValue(model), CultureInfo.InvariantCulture);
             if (primary != null)
             {
-                wheres += " where " + fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = " + fields[i].GetValue(model);
+                wheres += " where " + fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = " + value;
             }
             if (primary2 != null)
             {
-                wheres += " and " + fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = " + fields[i].GetValue(model);
+                wheres += " and " + fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = " + value;
             }
             if (primary3 != null)
             {
-                wheres += " and " + fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = " + fields[i].GetValue(model);
+                wheres += " and " + fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = " + value;
             }
 
         }
@@ -423,17 +421,18 @@ public class EasySQLiteManager : MonoBehaviour {
             var primary = Attribute.GetCustomAttribute(model.GetType().GetProperty(fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1)), typeof(PrimaryKey)) as PrimaryKey;
             var primary2 = Attribute.GetCustomAttribute(model.GetType().GetProperty(fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1)), typeof(PrimaryKey2)) as PrimaryKey2;
             var primary3 = Attribute.GetCustomAttribute(model.GetType().GetProperty(fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1)), typeof(PrimaryKey3)) as PrimaryKey3;
+            var value = Type.GetTypeCode(fields[i].FieldType) == TypeCode.String ? "'" + Convert.ToString(fields[i].GetValue(model)).Replace("'", "''") + "'" : Convert.ToString(fields[i].GetValue(model), CultureInfo.InvariantCulture);
             if (primary != null)
             {
-                wheres += " where " + fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = " + fields[i].GetValue(model);
+                wheres += " where " + fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = " + value;
             }
             if (primary2 != null)
             {
-                wheres += " and " + fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = " + fields[i].GetValue(model);
+                wheres += " and " + fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = " + value;
             }
             if (primary3 != null)
             {
-                wheres += " and " + fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = " + fields[i].GetValue(model);
+                wheres += " and " + fields[i].Name.Substring(1, fields[i].Name.IndexOf(">") - 1) + " = " + value;
             }
 
         }
@@ -662,7 +661,7 @@ public class EasySQLiteManager : MonoBehaviour {
                         values.Append(",");
                         break;
                     default:
-                        values.Append(field.GetValue(model));
+                        values.Append(Convert.ToString(field.GetValue(model), CultureInfo.InvariantCulture));
                         values.Append(",");
                         break;
                 }
@@ -739,7 +738,7 @@ public class EasySQLiteManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Unlike Delete, string keys are quoted and escaped here. The continue after a string
+    /// As in Delete, string keys are quoted and escaped here. The continue after a string
     /// PrimaryKey skips the PrimaryKey2 and PrimaryKey3 checks on that same property, which only
     /// matters if one property carries several key attributes.
     /// </summary>
@@ -914,16 +913,16 @@ public class EasySQLiteManager : MonoBehaviour {
                         case TypeCode.Int64:
                             // Int64 values are parsed from text so the full 64-bit range survives,
                             // because sqlite3_column_int returns only 32 bits. A NULL column gives
-                            // a null string, and Parse throws on it.
-                            long ttt = Int64.Parse(Marshal.PtrToStringAnsi(sqlite3_column_text(stmHandle, i)));
+                            // a null string, which reads as 0, as it does for int columns.
+                            long ttt = Int64.Parse(Marshal.PtrToStringAnsi(sqlite3_column_text(stmHandle, i)) ?? "0");
                             dic[selectColumns[i]].SetValue(obj, ttt);
                             break;
                         case TypeCode.Int16:
                         case TypeCode.Int32:
-                            // An Int16 field is given a boxed int, and FieldInfo.SetValue rejects
-                            // that type mismatch, so Int16 fields fail here.
+                            // The int is converted to the field's own type, so Int16 fields take it
+                            // too.
                             int iii = sqlite3_column_int(stmHandle, i);
-                            dic[selectColumns[i]].SetValue(obj, iii);
+                            dic[selectColumns[i]].SetValue(obj, Convert.ChangeType(iii, info.FieldType));
                             break;
                         case TypeCode.Single:
                             float fff = (float)sqlite3_column_double(stmHandle, i);
@@ -976,12 +975,16 @@ public class EasySQLiteManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Only androidPathSetting is consulted, and the path helpers call into the Android activity.
-    /// So on other platforms this path depends on AndroidJavaClass, and the iOS and editor settings
-    /// have no effect here.
+    /// The editor uses editorPathSetting and iOS iosPathSetting; elsewhere androidPathSetting is
+    /// consulted, and those path helpers call into the Android activity.
     /// </summary>
     public string GetDataBasePath()
     {
+#if UNITY_EDITOR
+        return GetDataBasePath(editorPathSetting);
+#elif UNITY_IOS
+        return GetDataBasePath(iosPathSetting);
+#else
         switch (androidPathSetting)
         {
             case EnumAndroidPathSetting.PersistentExternalIfpossible:
@@ -1011,20 +1014,42 @@ public class EasySQLiteManager : MonoBehaviour {
                 Debug.LogError("pathError");
                 return null;
         }
+#endif
+    }
+
+    string GetDataBasePath(EnumiOSPathSetting pathSetting)
+    {
+        switch (pathSetting)
+        {
+            case EnumiOSPathSetting.StreamingAssets:
+                return Path.Combine(Application.streamingAssetsPath, dataBaseFileName);
+            case EnumiOSPathSetting.PersistentDataPath:
+                return Path.Combine(Application.persistentDataPath, dataBaseFileName);
+            case EnumiOSPathSetting.TemporaryCachePath:
+                return Path.Combine(Application.temporaryCachePath, dataBaseFileName);
+
+            default:
+                Debug.LogError("pathError");
+                return null;
+        }
     }
 
 
     /// <summary>
     /// A missing file is always copied, whatever refreshSetting says. For OnlyTimeStampIsDifferent,
-    /// the stamp is saved only after a copy, and an empty stamp is never saved, so an empty stamp
-    /// file forces a copy on every start.
+    /// a missing file goes on to the stamp check, so the first copy saves the stamp too. The stamp
+    /// is saved only after a copy, and an empty stamp is never saved, so an empty stamp file forces
+    /// a copy on every start.
     /// </summary>
     void Init()
     {
         if (!HasDatabaseFile())
         {
             CopyDatabase();
-            return;
+            if (refreshSetting != EnumRefreshSetting.OnlyTimeStampIsDifferent)
+            {
+                return;
+            }
         }
         switch (refreshSetting)
         {

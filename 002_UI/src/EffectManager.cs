@@ -69,7 +69,7 @@ public class EffectManager : MonoBehaviour
         if (channel < 0)
         {
             // 重ねて再生できるようにPlayOneShotで再生させる
-            this.defaultSource.PlayOneShot(this.effectFiles[num], this.defaultSource.volume);
+            this.defaultSource.PlayOneShot(this.effectFiles[num]);
         }
         else
         {

@@ -21,6 +21,8 @@ public class HomeChibiCharaManager : ManagerBase
 
     private int actionKbn;
 
+    private Coroutine jumpRoutine;
+
     private void Awake()
     {
         base.AwakeBase();
@@ -69,8 +71,13 @@ public class HomeChibiCharaManager : ManagerBase
         base.gameObject.transform.localScale = new Vector3(myScale.x, myScale.y, myScale.z);
         actionKbn = setActionKbn;
         // Every code shows the anchor again; only code 4 hides it, so leaving 4 always brings the
-        // character back.
+        // character back. A hop still running is stopped and the character put back on the anchor.
         objBasePos.SetActive(true);
+        if (jumpRoutine != null)
+        {
+            StopCoroutine(jumpRoutine);
+        }
+        base.gameObject.transform.position = objBasePos.transform.position;
         switch (actionKbn)
         {
             case 0:
@@ -84,7 +91,7 @@ public class HomeChibiCharaManager : ManagerBase
                 break;
             // Code 10 hops by moving the transform rather than through the Animator parameter.
             case 10:
-                StartCoroutine(DoJump());
+                jumpRoutine = StartCoroutine(DoJump());
                 return;
             case 4:
                 objBasePos.SetActive(false);
@@ -118,13 +125,12 @@ public class HomeChibiCharaManager : ManagerBase
         yield return new WaitForSeconds(0.025f);
         yield return new WaitForSeconds(0.1f);
         yield return new WaitForSeconds(0.1f);
-        // The loop ends once the code changes, but only after a full hop, so the character never
-        // stops mid-air.
+        // SetActionKbn stops the loop when the code changes, so only one loop runs at a time.
         if (actionKbn != 10)
         {
             yield break;
         }
-        StartCoroutine(DoJump());
+        jumpRoutine = StartCoroutine(DoJump());
     }
 
     private void Update()

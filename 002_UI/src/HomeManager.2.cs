@@ -153,7 +153,7 @@ public partial class HomeManager : ManagerBase
 				}
 
 				// 防御計算
-				if (targetMonster.recRMONSTER.Def > 0 && myTChara.DeffenceRate > 0)
+				if (targetMonster.recRMONSTER.Def > 0)
 				{
 					// A monster's defence is counted at a tenth, as a percentage, less the
 					// character's DeffenceRate. For example, Def 300 gives 0.30, and a

@@ -262,7 +262,7 @@ public partial class HomeManager : ManagerBase
         this.PlaySE(CommonFunction.EffectNo.dash, 2);
 
         // ＨＰ復元処理
-        this.targetMonster.Hp += this.targetMonster.recRMONSTER.HP;
+        this.targetMonster.Hp = this.targetMonster.recRMONSTER.HP;
 
         // ビジュアル更新
         this.objBattleControls.imgHpBar.fillAmount = 1.0f;
@@ -1167,8 +1167,8 @@ public partial class HomeManager : ManagerBase
 
         if (num > 0)
         {
-            // The cyan color is used only when the count held is strictly greater than the target.
-            if (hold > num)
+            // The cyan color is used once the count held reaches the target.
+            if (hold >= num)
             {
                 this.objQuestControls.txtDetail_Naiyo.text += string.Format("\u3000達成率：<color=cyan>{0}</color>/{1}", hold.ToString(), num.ToString());
             }

@@ -186,7 +186,7 @@ public partial class HomeManager : ManagerBase
 
 		RenkinInfo baseInfo = list.Find(val => val.AbilityKbn == baseKbn);
 		if (baseInfo == null || baseInfo.AbilityList.Count < 2 || 
-			baseInfo.Ability <= baseAbility)
+			baseInfo.Ability < baseAbility)
 			return;
 
 		if (newInfo == null)

@@ -96,6 +96,9 @@ public partial class HomeManager : ManagerBase {
 	private void Start() {
 		StartBase();
 		InitializeData();
+		if (CommonManager.NowActionMode == CommonFunction.ActionMode.ApplicationQuit) {
+			return;
+		}
 		objConfirmControls.objMain.SetActive(false);
 		objCommonControls.objInfo_SoldOut.SetActive(false);
 		objCommonControls.objInfo_AutoBattle.SetActive(false);
@@ -427,7 +430,9 @@ public partial class HomeManager : ManagerBase {
 					rotenOr += CommonFunction.GetKasekiPrice(saleList[ix]);
 				}
 			}
-			myDBManager.ExexuteNonQuery(" delete from EITEM " + strDel + " ");
+			if (strDel != string.Empty) {
+				myDBManager.ExexuteNonQuery(" delete from EITEM " + strDel + " ");
+			}
 			yield return null;
 
 			objCommonControls.txtAt_Roten.text = rotenOr.ToString("##,##0");

@@ -56,9 +56,10 @@ public class HomeNguiMotionManager : MonoBehaviour
 
                 d.Timer += Time.deltaTime;
                 // isActioning lets only one hop run at a time; other due entries keep counting and
-                // start later.
+                // start later. It is set here, so no second entry starts in the same frame.
                 if (d.Timer >= d.MotionSpan && !isActioning && d.IsJump)
                 {
+                    isActioning = true;
                     iTween.Stop(defines[i].obj);
                     StartCoroutine(DelayMotionRoutine(d));
                 }

@@ -16,6 +16,8 @@ namespace UnityEngine
     {
         public static string persistentDataPath { get { return Engine.dataPath; } }
 
+        public static string temporaryCachePath { get { return Path.Combine(Engine.dataPath, "cache"); } }
+
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }

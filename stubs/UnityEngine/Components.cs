@@ -44,7 +44,7 @@ namespace UnityEngine
 
         public void Stop() { isPlaying = false; }
 
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+        public void PlayOneShot(AudioClip clip) { }
     }
 
     public struct AnimatorStateInfo

@@ -368,6 +368,11 @@ namespace UnityEngine
             _Invokes.Add(new InvokeCall { target = target, method = method, time = time + delay });
         }
 
+        internal static void CancelInvoke(MonoBehaviour target, string method)
+        {
+            _Invokes.RemoveAll(i => i.target == target && i.method == method);
+        }
+
         private static void RunCoroutines(bool endOfFrame)
         {
             foreach (var co in _Coroutines.ToArray())
