@@ -1,5 +1,4 @@
 using System.Collections;
-using Nostalgia;
 
 namespace Nostalgia
 {

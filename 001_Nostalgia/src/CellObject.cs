@@ -114,14 +114,14 @@ namespace Nostalgia
         /// Copies an existing cell object into map at the same cell position, keeping the source's
         /// name.
         /// </summary>
-        public static CellObject Instantiate(Map map, CellObject dest)
+        public static CellObject Instantiate(Map map, CellObject source)
         {
             const float offset = 0.5f;
-            Vector3 p = map.MapPointToLocalPoint(dest.position);
+            Vector3 p = map.MapPointToLocalPoint(source.position);
             var pos = new Vector2(p.x + offset, p.y + offset);
             
-            var obj = Instantiate(dest.gameObject) as GameObject;
-            obj.name = dest.name;
+            var obj = Instantiate(source.gameObject);
+            obj.name = source.name;
             obj.transform.hideFlags |= HideFlags.NotEditable;
             obj.transform.SetParent(map.transform);
             obj.transform.localPosition = pos;
@@ -130,7 +130,7 @@ namespace Nostalgia
             var com = obj.GetComponent<CellObject>();
             com.hideFlags |= HideFlags.NotEditable;
             com._Map = map;
-            com._Position = dest.position;
+            com._Position = source.position;
 
             ComponentUtility.RegisterCreatedObjectUndo(obj, "Create CellObject");
 

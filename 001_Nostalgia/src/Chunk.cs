@@ -166,7 +166,7 @@ namespace Nostalgia
                 pos.x += tileSize;
                 if (x == partsX)
                 {
-                    pos.x += -offsetForUV;
+                    pos.x -= offsetForUV;
                 }
             }
             if (partsY == 0)
@@ -181,7 +181,7 @@ namespace Nostalgia
                 pos.y += tileSize;
                 if (y == partsY)
                 {
-                    pos.y += -offsetForUV;
+                    pos.y -= offsetForUV;
                 }
             }
             return new Vector2(pos.x / textureWidth, 1 - pos.y / textureHeight);
