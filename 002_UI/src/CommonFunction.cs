@@ -1181,7 +1181,7 @@ public class CommonFunction
 	/// </summary>
 	public static float GetAbilityForFloat(int abilityKbn, long ability)
 	{
-		float result = ((float)ability) / 10f;
+		float result = ability / 10f;
 		switch ((AbilityKbnEnum)abilityKbn)
 		{
 			case AbilityKbnEnum.Atk_Per:

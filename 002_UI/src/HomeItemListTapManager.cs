@@ -74,7 +74,7 @@ public class HomeItemListTapManager : MonoBehaviour
 
     private bool IsValidPosition(float y)
     {
-        return y < (float)Screen.height / 2f;
+        return y < Screen.height / 2f;
     }
 
     private void GetDirection()

@@ -523,7 +523,7 @@ public class HomeItemObject : ManagerBase
             default:
                 if (myData.RItem.ItemKbn == 3 && myData.ItemList != null && myData.ItemList.Count > 0)
                 {
-                    return myData.RItem.IconNo + (int)myData.ItemList[0].RareKbn - 1;
+                    return myData.RItem.IconNo + myData.ItemList[0].RareKbn - 1;
                 }
                 return myData.RItem.IconNo;
         }

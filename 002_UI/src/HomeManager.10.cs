@@ -321,7 +321,7 @@ public partial class HomeManager : ManagerBase
 
         // Fill ratio is current health over max health, for example 250 of 1000 gives 0.25. Float
         // division avoids the integer result of 0.
-        oe = (float)targetMonster.Hp / (float)targetMonster.recRMONSTER.HP;
+        oe = (float)targetMonster.Hp / targetMonster.recRMONSTER.HP;
         objBattleControls.imgHpBar.fillAmount = oe;
 
         if (CommonManager.NowActionMode == CommonFunction.ActionMode.Home)

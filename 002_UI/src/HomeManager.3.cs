@@ -384,7 +384,7 @@ public partial class HomeManager : ManagerBase
         long exp = this.myTChara.recECHARA.Exp;
         // The bar shows how much of the current level's Exp is filled. If expMax is 0, the float
         // division gives NaN or infinity instead of throwing.
-        float expValue = (float)exp / (float)expMax;
+        float expValue = (float)exp / expMax;
 
         this.objMyHomeControls.txtExp.text = "あと " + (expMax - exp).ToString();
         this.objMyHomeControls.imgExp.fillAmount = expValue;

@@ -150,7 +150,7 @@ public partial class HomeManager : ManagerBase
 		// when it divides exactly. For example, 17 items at 8 per page gives 2 + 1 = 3 pages,
 		// while 16 items gives 2 + 1 - 1 = 2. With no items this yields 0 pages, and the empty
 		// branch below returns before any page is drawn.
-		objItemListControls.MaxPage = (int)((float)objItemListControls.TItems.Count / (float)objItemListControls.ItemCount) + 1;
+		objItemListControls.MaxPage = (int)((float)objItemListControls.TItems.Count / objItemListControls.ItemCount) + 1;
 		if((objItemListControls.TItems.Count % objItemListControls.ItemCount) == 0){objItemListControls.MaxPage--;}
 		// The count is read above before this null check, so TItems must already be non-null when
 		// this method is entered.

@@ -742,19 +742,19 @@ public partial class HomeManager : ManagerBase
         {
             // The float conversion loses precision for large costs, so very large values are
             // rounded.
-            baseCost = (long)Mathf.Round((float)baseCost / 10.0f);
+            baseCost = (long)Mathf.Round(baseCost / 10.0f);
         }
         else if (or <= -2)
         {
-            baseCost = (long)Mathf.Round((float)baseCost / 2.0f);
+            baseCost = (long)Mathf.Round(baseCost / 2.0f);
         }
         else if (or >= 10)
         {
-            baseCost = (long)Mathf.Round((float)baseCost * 10.0f);
+            baseCost = (long)Mathf.Round(baseCost * 10.0f);
         }
         else if (or >= 2)
         {
-            baseCost = (long)Mathf.Round((float)baseCost * 2.0f);
+            baseCost = (long)Mathf.Round(baseCost * 2.0f);
         }
 
         // The cost never drops below 10.

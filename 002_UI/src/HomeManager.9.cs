@@ -357,7 +357,7 @@ public partial class HomeManager : ManagerBase
 				{
 					// Each equipment piece adds count × Ability × 0.9162 percentage points toward
 					// success.
-					success += (float) temp.Count * (float)rItem1.Ability * 0.9162f;
+					success += (float)temp.Count * rItem1.Ability * 0.9162f;
 				
 					sumPrice += rItem1.Price * temp.Count;
 				}
@@ -402,7 +402,7 @@ public partial class HomeManager : ManagerBase
 					if (success < 0)
 						success = 0;
 
-					success += ((float) temp.Count * (float)rItem1.Ability / 10); 
+					success += ((float)temp.Count * rItem1.Ability / 10); 
 				}
 			}
 		}
@@ -570,7 +570,7 @@ public partial class HomeManager : ManagerBase
 					{
 						//失敗の場合は、該当能力を３～１８％引き下げ
 						float down = UnityEngine.Random.Range(0.03f, 0.19f);	//３％～最大１８％でランダムに
-						ltemp[i].Ability1 -= (long)Mathf.Round(((float)ltemp[i].Ability1 * down));
+						ltemp[i].Ability1 -= (long)Mathf.Round(ltemp[i].Ability1 * down);
 						// A reduction of at most 19% never takes the value below zero. Zero
 						// remains possible, because this check does not catch it.
 						if (ltemp[i].Ability1 < 0)
@@ -871,7 +871,7 @@ public partial class HomeManager : ManagerBase
 		//ウィンドウオブジェクト化
 		if (objHelpControls.myManager == null)
 		{
-			GameObject objObject = (GameObject)Instantiate(objHelpControls.objPrefab, 
+			GameObject objObject = Instantiate(objHelpControls.objPrefab, 
 				objHelpControls.objHelpParent.transform);
 			if (objObject == null)
 				return;
@@ -934,7 +934,7 @@ public partial class HomeManager : ManagerBase
 		if (targetMonster.Hp > targetMonster.recRMONSTER.HP)
 			targetMonster.Hp = targetMonster.recRMONSTER.HP;
 
-		float rate = (float) targetMonster.Hp / (float) targetMonster.recRMONSTER.HP;
+		float rate = (float)targetMonster.Hp / targetMonster.recRMONSTER.HP;
 		objBattleControls.imgHpBar.fillAmount = rate;
 
 		// The same check runs again after healing, because the state can change during the frame.
