@@ -30,7 +30,7 @@ public class BattleDamagePopupper : MonoBehaviour
 
     private Color GradientionBottomColor = new Color(255f / 255f, 121f / 255f, 0f, 1f);
 
-    private Color GradientionTopNormallColor = new Color(255f / 255f, 221f / 255f, 79f / 255f, 1f);
+    private Color GradientionTopNormalColor = new Color(255f / 255f, 221f / 255f, 79f / 255f, 1f);
 
     private Color GradientionBottomNormalColor = new Color(255f / 255f, 121f / 255f, 0f, 1f);
 
@@ -139,17 +139,17 @@ public class BattleDamagePopupper : MonoBehaviour
 
     public void ShowDamage(long damage, Vector3 dispPosition , bool isCritical)
     {
-        ShowDamage(damage.ToString(), dispPosition, this.GradientionTopNormallColor, this.GradientionBottomNormalColor, isCritical);
+        ShowDamage(damage.ToString(), dispPosition, this.GradientionTopNormalColor, this.GradientionBottomNormalColor, isCritical);
     }
 
     public void ShowDamage(string damage, Vector3 dispPosition)
     {
-        ShowDamage(damage, dispPosition, this.GradientionTopNormallColor, this.GradientionBottomNormalColor);
+        ShowDamage(damage, dispPosition, this.GradientionTopNormalColor, this.GradientionBottomNormalColor);
     }
 
     public void ShowDamage(string damage, Vector3 dispPosition, bool isCritical)
     {
-        ShowDamage(damage, dispPosition, this.GradientionTopNormallColor, this.GradientionBottomNormalColor, isCritical);
+        ShowDamage(damage, dispPosition, this.GradientionTopNormalColor, this.GradientionBottomNormalColor, isCritical);
     }
 
     public void ShowDamageForRed(long damage, Vector3 dispPosition)

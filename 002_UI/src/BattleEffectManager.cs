@@ -8,20 +8,20 @@ public class BattleEffectManager : MonoBehaviour {
     public float destroyTimer = 1f;
     public float rotateSpeed = 0.25f;
 
-    private float destryoCounter = 0f;
+    private float destroyCounter = 0f;
     public bool isRotate = false;
     private float rotateCounter = 0f;
 
     #region | Method |
     // Use this for initialization
     void Start () {
-        destryoCounter = 0f;
+        destroyCounter = 0f;
     }
 	
 	// Update is called once per frame
 	void Update () {
-        destryoCounter += Time.deltaTime;
-        if(destryoCounter >= destroyTimer)
+        destroyCounter += Time.deltaTime;
+        if(destroyCounter >= destroyTimer)
         {
             Destroy(this.gameObject);
         }

@@ -782,14 +782,14 @@ public class CommonFunction
     /// </summary>
     public static long GetMoney(ESTATUS myStatus)
     {
-        float monney = 0;
+        float money = 0;
         for (int i = 0; i < myStatus.MaxFloorNo; i++)
         {
-            monney += 10030;
+            money += 10030;
 
-            monney += monney * 0.0134531f;
+            money += money * 0.0134531f;
         }
-        return (long)monney;
+        return (long)money;
     }
     /// <summary>
     /// Rounds to the nearest whole amount. Example: 1000 at rate 1.2 gives 1200.

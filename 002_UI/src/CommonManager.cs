@@ -273,12 +273,12 @@ public class CommonManager : ManagerBase
         }
 
         // Jsonデータをパースして、時刻を取得
-        CommonManager.JsonRecClass hoge = JsonUtility.FromJson<CommonManager.JsonRecClass>(request.text);
+        CommonManager.JsonRecClass jsonRec = JsonUtility.FromJson<CommonManager.JsonRecClass>(request.text);
 
         // The server returns "st" as Unix seconds, so the value is built from the UTC epoch; e.g.
         // st = 86400.5 gives 1970-01-02 00:00:00.500 before the offset below.
         CommonManager.myRealTime = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
-        CommonManager.myRealTime = CommonManager.myRealTime.AddSeconds(hoge.st);
+        CommonManager.myRealTime = CommonManager.myRealTime.AddSeconds(jsonRec.st);
         // The fixed +9 hours shifts the UTC value to Japan time, but the DateTimeKind stays Utc,
         // so code that converts it again would shift it twice.
         CommonManager.myRealTime = CommonManager.myRealTime.AddHours(9);

@@ -275,7 +275,7 @@ public class DBManager : MonoBehaviour {
     /// <summary>
     /// Raw SQL runs against the save database, not the master database.
     /// </summary>
-    public void ExexuteNonQuery(string sql){
+    public void ExecuteNonQuery(string sql){
 
         CommonManager.IsBeginDBUpdate = true;
 		

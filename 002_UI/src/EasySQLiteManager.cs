@@ -914,23 +914,23 @@ public class EasySQLiteManager : MonoBehaviour {
                             // Int64 values are parsed from text so the full 64-bit range survives,
                             // because sqlite3_column_int returns only 32 bits. A NULL column gives
                             // a null string, which reads as 0, as it does for int columns.
-                            long ttt = Int64.Parse(Marshal.PtrToStringAnsi(sqlite3_column_text(stmHandle, i)) ?? "0");
-                            dic[selectColumns[i]].SetValue(obj, ttt);
+                            long longValue = Int64.Parse(Marshal.PtrToStringAnsi(sqlite3_column_text(stmHandle, i)) ?? "0");
+                            dic[selectColumns[i]].SetValue(obj, longValue);
                             break;
                         case TypeCode.Int16:
                         case TypeCode.Int32:
                             // The int is converted to the field's own type, so Int16 fields take it
                             // too.
-                            int iii = sqlite3_column_int(stmHandle, i);
-                            dic[selectColumns[i]].SetValue(obj, Convert.ChangeType(iii, info.FieldType));
+                            int intValue = sqlite3_column_int(stmHandle, i);
+                            dic[selectColumns[i]].SetValue(obj, Convert.ChangeType(intValue, info.FieldType));
                             break;
                         case TypeCode.Single:
-                            float fff = (float)sqlite3_column_double(stmHandle, i);
-                            dic[selectColumns[i]].SetValue(obj, fff);
+                            float floatValue = (float)sqlite3_column_double(stmHandle, i);
+                            dic[selectColumns[i]].SetValue(obj, floatValue);
                             break;
                         case TypeCode.Double:
-                            double dd = sqlite3_column_double(stmHandle, i);
-                            dic[selectColumns[i]].SetValue(obj, dd);
+                            double doubleValue = sqlite3_column_double(stmHandle, i);
+                            dic[selectColumns[i]].SetValue(obj, doubleValue);
                             break;
                         default:
                             Debug.LogError("this type code not supported:" + type.ToString());

@@ -61,15 +61,15 @@ public class EffectManager : MonoBehaviour
     ///
     public void Play(CommonFunction.EffectNo effectNo, int channel = -1)
     {
-        int num = (int)effectNo;
+        int index = (int)effectNo;
 
         // SEがなければ終了
-        if (this.effectFiles == null || this.effectFiles.Length == 0 || num >= this.effectFiles.Length) return;
+        if (this.effectFiles == null || this.effectFiles.Length == 0 || index >= this.effectFiles.Length) return;
 
         if (channel < 0)
         {
             // 重ねて再生できるようにPlayOneShotで再生させる
-            this.defaultSource.PlayOneShot(this.effectFiles[num]);
+            this.defaultSource.PlayOneShot(this.effectFiles[index]);
         }
         else
         {
@@ -77,7 +77,7 @@ public class EffectManager : MonoBehaviour
             if (channel < this.sourceList.Count)
             {
                 // Play なので、再生中に呼ばれると同じチャンネルの再生は最初からやり直しになる
-                this.sourceList[channel].clip = this.effectFiles[num];
+                this.sourceList[channel].clip = this.effectFiles[index];
                 this.sourceList[channel].Play();
             }
         }

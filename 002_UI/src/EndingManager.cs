@@ -183,7 +183,7 @@ public class EndingManager : ManagerBase
                 "position", posRollEnd,
                 "time", RollTime, 
                 "easetype", iTween.EaseType.linear, 
-                "oncomplete", "Roll1Finidhed",
+                "oncomplete", "Roll1Finished",
                 "oncompletetarget", this.gameObject));
     }
 
@@ -191,7 +191,7 @@ public class EndingManager : ManagerBase
     /// Name must match the oncomplete string given to iTween; renaming breaks the callback. Each
     /// finish resets the line and takes the next scenario row, so the two lines share one queue.
     /// </summary>
-    void Roll1Finidhed()
+    void Roll1Finished()
     {
         ResetPosition(txtRoll1);
         var senario = GetNextSenario();
@@ -216,11 +216,11 @@ public class EndingManager : ManagerBase
                 "position", posRollEnd,
                 "time", RollTime,
                 "easetype", iTween.EaseType.linear,
-                "oncomplete", "Roll2Finidhed",
+                "oncomplete", "Roll2Finished",
                 "oncompletetarget", this.gameObject));
     }
 
-    void Roll2Finidhed()
+    void Roll2Finished()
     {
         ResetPosition(txtRoll2);
         var senario = GetNextSenario();
@@ -237,13 +237,13 @@ public class EndingManager : ManagerBase
         // Kbn 3 is conversation per the table comment, and gets the speech colour and font.
         txt.text = senario.Naiyo.Replace("#NAME", myStatus.CharaName);
         Font font = fntNormal;
-        Color colo = colorJimaku;
+        Color color = colorJimaku;
         if (senario.SenarioKbn == 3)
         {
-            colo = colorSerif;
+            color = colorSerif;
             font = fntSerif;
         }
-        txt.color = colo;
+        txt.color = color;
         txt.font = font;
     }
 

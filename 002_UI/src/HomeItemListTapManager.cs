@@ -79,28 +79,28 @@ public class HomeItemListTapManager : MonoBehaviour
 
     private void GetDirection()
     {
-        float num = touchEndPos.x - touchStartPos.x;
-        float num2 = touchEndPos.y - touchStartPos.y;
+        float dx = touchEndPos.x - touchStartPos.x;
+        float dy = touchEndPos.y - touchStartPos.y;
         DirectionEnum directionEnum = DirectionEnum.None;
         // The larger axis decides the direction. An equal split, such as dx = dy = 80, gives None.
-        if (Mathf.Abs(num2) < Mathf.Abs(num))
+        if (Mathf.Abs(dy) < Mathf.Abs(dx))
         {
-            if (tapAllowDistance < num)
+            if (tapAllowDistance < dx)
             {
                 directionEnum = DirectionEnum.Right;
             }
-            else if (-1f * tapAllowDistance > num)
+            else if (-1f * tapAllowDistance > dx)
             {
                 directionEnum = DirectionEnum.Left;
             }
         }
-        else if (Mathf.Abs(num) < Mathf.Abs(num2))
+        else if (Mathf.Abs(dx) < Mathf.Abs(dy))
         {
-            if (tapAllowDistance < num2)
+            if (tapAllowDistance < dy)
             {
                 directionEnum = DirectionEnum.Top;
             }
-            else if (-1f * tapAllowDistance > num2)
+            else if (-1f * tapAllowDistance > dy)
             {
                 directionEnum = DirectionEnum.Bottom;
             }

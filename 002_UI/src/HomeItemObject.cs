@@ -100,16 +100,16 @@ public class HomeItemObject : ManagerBase
     /// </summary>
     private void SetBg(int bgKbn)
     {
-        bool flag = false;
+        bool isKaseki = false;
         if (myData != null && myData.RItem != null && myData.RItem.ItemKbn == 3 && myData.ItemList != null && myData.ItemList.Count > 0)
         {
-            flag = true;
+            isKaseki = true;
         }
         switch (bgKbn)
         {
             case 0:
                 imgBack.color = new Color(0.5019608f, 0.35686275f, 0.14509805f, 1f);
-                if (!flag)
+                if (!isKaseki)
                 {
                     txtTop.color = new Color(1f, 0.91764706f, 0.7411765f, 1f);
                 }
@@ -144,7 +144,7 @@ public class HomeItemObject : ManagerBase
 
             case 1:
                 imgBack.color = new Color(1f, 0.9764706f, 0.93333334f, 1f);
-                if (!flag)
+                if (!isKaseki)
                 {
                     txtTop.color = new Color(0.2784314f, 0.20392157f, 0.039215688f, 1f);
                 }

@@ -264,7 +264,7 @@ public partial class HomeManager : ManagerBase
 	/// <summary>
 	/// ポップアップウィンドウを閉じる
 	/// </summary>
-	private void ClosePoppoupWindow()
+	private void ClosePopupWindow()
 	{
 		this.objSubWindow_AutoBattle.SetActive(false);
 		this.objSubWindow_Floor.SetActive(false);
@@ -337,7 +337,7 @@ public partial class HomeManager : ManagerBase
 			return;
 		}
 
-		ShowLibrayWindow();
+		ShowLibraryWindow();
 	}
 
 	/// <summary>
@@ -643,8 +643,8 @@ public partial class HomeManager : ManagerBase
 		//-----------------------------------------------------------------------------------------
 		targetMonster = GetMonster(isDoorBattle);
 		objBattleControls.imgMonster.sprite = targetMonster.sprMonster;
-		Vector3 defualtScale = new Vector3(targetMonster.recRMONSTER.Scale, targetMonster.recRMONSTER.Scale, 1f);
-		objBattleControls.objMonster_PivotParent.transform.localScale = defualtScale;
+		Vector3 defaultScale = new Vector3(targetMonster.recRMONSTER.Scale, targetMonster.recRMONSTER.Scale, 1f);
+		objBattleControls.objMonster_PivotParent.transform.localScale = defaultScale;
 		objBattleControls.imgMonster.color = new Color(0f, 0f, 0f, 0f);
 		// Scales the HP bar base by the inverse of the monster's scale, so the bar keeps a steady
 		// on-screen size. For example, Scale 1.7 gives 0.5/1.7*0.9, which is about 0.26.
@@ -708,7 +708,7 @@ public partial class HomeManager : ManagerBase
 			// 背景を動かす
 			float setX = objBattleControls.BasePos.x + dis - (dis * nowTime / myTChara.AimRunningTime);
 			objBattleControls.objMonster.transform.position = new Vector3(setX, objBattleControls.BasePos.y, objBattleControls.BasePos.z);
-			objBattleControls.objMonster_PivotParent.transform.localScale = defualtScale;
+			objBattleControls.objMonster_PivotParent.transform.localScale = defaultScale;
 
 			// 設定値になったら戦闘開始
 			if (setX <= objBattleControls.BasePos.x)
@@ -730,7 +730,7 @@ public partial class HomeManager : ManagerBase
 		objBattleControls.imgMonster.color = new Color(0f, 0f, 0f, 1f);
 		objBattleControls.imgHpBar.color = new Color(1f, 1f, 1f, 1f);
 		objBattleControls.imgHpBarBase.color = new Color(0f, 0f, 0f, 1f);
-		objBattleControls.objMonster_PivotParent.transform.localScale = defualtScale;
+		objBattleControls.objMonster_PivotParent.transform.localScale = defaultScale;
 		objBattleControls.objMonster.transform.position = new Vector3(objBattleControls.BasePos.x, objBattleControls.BasePos.y, objBattleControls.BasePos.z);
 		objBattleControls.txtTarget.text = "バトル中！\r\n" + "vs " + targetMonster.recRMONSTER.MonsterNm;
 
@@ -1400,7 +1400,7 @@ public partial class HomeManager : ManagerBase
 			return;
 		}
 
-		ClosePoppoupWindow();
+		ClosePopupWindow();
 
 		PlaySE(CommonFunction.EffectNo.button, 0);
 

@@ -667,7 +667,7 @@ public partial class HomeManager : ManagerBase
             this.objSubWindow_Talk.SetActive(false);
             // The library window is closed before the item list reopens in its scenario library
             // mode.
-            this.ShowLibrayWindow(false);
+            this.ShowLibraryWindow(false);
             //　アイテム一式は不自然なのでライブラリの中で表示するんだぜ
             this.ShowItemListWindow(CommonFunction.ItemListWindowMode.SenarioLibrary);
 

@@ -288,10 +288,10 @@ public partial class HomeManager : ManagerBase
     #region 攻撃モーションして死んだ時の処理
     /// <summary>
     /// Plays one landed hit after a delay: sound, health bar, damage popup and monster reset, then,
-    /// when isKilled is set, the reward log, particles and the start of the next battle. The oe
+    /// when isKilled is set, the reward log, particles and the start of the next battle. The hpRate
     /// argument is ignored and recomputed from the monster's current health.
     /// </summary>
-    private IEnumerator DelayRunAttackMotionRoutine(float waitTime, CommonFunction.ActionKbn actionKbn, float oe, bool isDeathAttack, long dmg, bool isDoubleAttack, bool isCritical, bool isKilled, long exp, long coin, string itemName, bool isAutoAttack, bool isLevelUp)
+    private IEnumerator DelayRunAttackMotionRoutine(float waitTime, CommonFunction.ActionKbn actionKbn, float hpRate, bool isDeathAttack, long dmg, bool isDoubleAttack, bool isCritical, bool isKilled, long exp, long coin, string itemName, bool isAutoAttack, bool isLevelUp)
     {
         // Zero or negative waits skip the yield so the hit resolves on this frame.
         if(waitTime > 0f)
@@ -321,8 +321,8 @@ public partial class HomeManager : ManagerBase
 
         // Fill ratio is current health over max health, for example 250 of 1000 gives 0.25. Float
         // division avoids the integer result of 0.
-        oe = (float)targetMonster.Hp / targetMonster.recRMONSTER.HP;
-        objBattleControls.imgHpBar.fillAmount = oe;
+        hpRate = (float)targetMonster.Hp / targetMonster.recRMONSTER.HP;
+        objBattleControls.imgHpBar.fillAmount = hpRate;
 
         if (CommonManager.NowActionMode == CommonFunction.ActionMode.Home)
         {

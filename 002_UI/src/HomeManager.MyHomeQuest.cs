@@ -26,7 +26,7 @@ public partial class HomeManager : ManagerBase
         this.ShowBattleWindow(false);
 
         // ポップアップウィンドウを終了
-        this.ClosePoppoupWindow();
+        this.ClosePopupWindow();
 
         // コルーチン処理が連発しないようにフラグをクリア
         this.isBurstReady = false;
@@ -54,7 +54,7 @@ public partial class HomeManager : ManagerBase
     public void OnBattle_EscapeButton_Clicked()
     {
         // ポップアップウィンドウを終了
-        this.ClosePoppoupWindow();
+        this.ClosePopupWindow();
 
         PlaySE(CommonFunction.EffectNo.button);
 
@@ -75,7 +75,7 @@ public partial class HomeManager : ManagerBase
         }
 
         // ポップアップウィンドウを終了
-        this.ClosePoppoupWindow();
+        this.ClosePopupWindow();
 
         PlaySE(CommonFunction.EffectNo.button);
 
@@ -279,7 +279,7 @@ public partial class HomeManager : ManagerBase
     public void OnBattle_SkipButton_Clicked()
     {
         // 選択時のエフェクトを前のデータから残さない
-        this.ClosePoppoupWindow();
+        this.ClosePopupWindow();
 
         // エフェクト
         PlaySE(CommonFunction.EffectNo.button);

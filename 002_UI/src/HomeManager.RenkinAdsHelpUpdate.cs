@@ -786,7 +786,7 @@ public partial class HomeManager : ManagerBase
 
 	public void ReadyAds()
 	{
-		ClosePoppoupWindow();
+		ClosePopupWindow();
 
 		// Players with IsSkipAd set get the bonus without watching an ad.
 		if (myStatus.IsSkipAd != 0)

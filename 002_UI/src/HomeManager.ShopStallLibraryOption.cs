@@ -168,7 +168,7 @@ public partial class HomeManager : ManagerBase
                 // The helper returns a clause that starts with "where"; removing the word lets it
                 // sit inside "and (...)". Replace removes every occurrence, not only the first.
                 cStr = cStr.Replace("where", string.Empty);
-                myDBManager.ExexuteNonQuery(
+                myDBManager.ExecuteNonQuery(
                     " delete from EITEM" +
                     " where ItemCd = " + rQuest.ItemCd.ToString() +
                     " and (" + cStr + ") ");
@@ -596,7 +596,7 @@ public partial class HomeManager : ManagerBase
         cStr = " update EITEM set SaleKbn = 0 where SaleKbn = " + saleKbn.ToString() + " ";
         // The space is emptied in the database first, then only the chosen rows are set to it, so
         // anything already on that stall goes back to stock.
-        myDBManager.ExexuteNonQuery(cStr);
+        myDBManager.ExecuteNonQuery(cStr);
 
         // 指定したアイテムだけもぎ棚に設定
         cStr = CommonFunction.CreateSql_WhereSeqNo(itemList);
@@ -607,7 +607,7 @@ public partial class HomeManager : ManagerBase
             " set SaleKbn = " + saleKbn.ToString() + ", KasekiKbn = 0" +
             " where ItemCd = " + itemList[0].ItemCd.ToString() +
             " and (" + cStr + ") ";
-        myDBManager.ExexuteNonQuery(cStr);
+        myDBManager.ExecuteNonQuery(cStr);
 
         // もぎ棚
         SetSaleItemSub(objRoten, itemList);
@@ -659,7 +659,7 @@ public partial class HomeManager : ManagerBase
         // Cancel clears the space only in the database; the stall is then drawn from an empty
         // list, with no reload.
         cStr = " update EITEM set SaleKbn = 0 where SaleKbn = " + saleKbn.ToString() + " ";
-        myDBManager.ExexuteNonQuery(cStr);
+        myDBManager.ExecuteNonQuery(cStr);
 
         RotenItemObject objRoten = null;
         for (int i = 0; i < objRotenControls.objItems.Length; i++)
@@ -773,7 +773,7 @@ public partial class HomeManager : ManagerBase
             " set SaleKbn = " + saleKbn.ToString() +
             " where ItemCd = " + itemList[0].ItemCd.ToString() +
             " and (" + cStr + ") ";
-        myDBManager.ExexuteNonQuery(cStr);
+        myDBManager.ExecuteNonQuery(cStr);
 
         RotenItemObject objRoten = null;
         for (int i = 0; i < objRotenControls.objItems.Length; i++)
@@ -945,7 +945,7 @@ public partial class HomeManager : ManagerBase
         yield return null;
 
         EITEM item = items[0];
-        myDBManager.ExexuteNonQuery(" delete from EITEM where ItemCd = " + item.ItemCd.ToString() + " and SeqNo = " + item.SeqNo.ToString() + " ");
+        myDBManager.ExecuteNonQuery(" delete from EITEM where ItemCd = " + item.ItemCd.ToString() + " and SeqNo = " + item.SeqNo.ToString() + " ");
 
         RITEM rItem = myDBManager.SelectRItem(item.ItemCd);
         long price = 0;
@@ -992,12 +992,12 @@ public partial class HomeManager : ManagerBase
     #endregion
 
     #region 図鑑
-    private void ShowLibrayWindow()
+    private void ShowLibraryWindow()
     {
-        ShowLibrayWindow(true);
+        ShowLibraryWindow(true);
     }
 
-    private void ShowLibrayWindow(bool isPlaySe)
+    private void ShowLibraryWindow(bool isPlaySe)
     {
         if (!ShowSubWindow_Common(objSubWindow_Library, CommonFunction.ActionMode.Library, isPlaySe))
         {

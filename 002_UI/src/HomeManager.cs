@@ -431,7 +431,7 @@ public partial class HomeManager : ManagerBase {
 				}
 			}
 			if (strDel != string.Empty) {
-				myDBManager.ExexuteNonQuery(" delete from EITEM " + strDel + " ");
+				myDBManager.ExecuteNonQuery(" delete from EITEM " + strDel + " ");
 			}
 			yield return null;
 
@@ -668,7 +668,7 @@ public partial class HomeManager : ManagerBase {
 	}
 
 	public void OnInformation_SoldOutButton_Clicked() {
-		ClosePoppoupWindow();
+		ClosePopupWindow();
 		ShowRotenWindow();
 	}
 
@@ -696,7 +696,7 @@ public partial class HomeManager : ManagerBase {
 	}
 
 	public void OnInformation_AutoBattleButton_Clicked() {
-		ClosePoppoupWindow();
+		ClosePopupWindow();
 		PlaySE(CommonFunction.EffectNo.button, 1);
 		objSubWindow_AutoBattle.SetActive(true);
 		SaveQuestClearState(8);
