@@ -238,7 +238,7 @@ public class EndingManager : ManagerBase
         txt.text = senario.Naiyo.Replace("#NAME", myStatus.CharaName);
         Font font = fntNormal;
         Color color = colorJimaku;
-        if (senario.SenarioKbn == 3)
+        if (senario.SenarioKbn == (int)CommonFunction.SenarioKbn.Serif)
         {
             color = colorSerif;
             font = fntSerif;

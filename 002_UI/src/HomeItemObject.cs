@@ -101,7 +101,7 @@ public class HomeItemObject : ManagerBase
     private void SetBg(int bgKbn)
     {
         bool isKaseki = false;
-        if (myData != null && myData.RItem != null && myData.RItem.ItemKbn == 3 && myData.ItemList != null && myData.ItemList.Count > 0)
+        if (myData != null && myData.RItem != null && myData.RItem.ItemKbn == (int)CommonFunction.ItemKbnEnum.Kaseki && myData.ItemList != null && myData.ItemList.Count > 0)
         {
             isKaseki = true;
         }
@@ -310,7 +310,7 @@ public class HomeItemObject : ManagerBase
                 txtHoldNum.text = "x" + myData.HoldNum.ToString();
                 // For ItemKbn 3 the count is replaced by a mark: blank when KasekiKbn is 0,
                 // otherwise "Ｅ". The rarity name is appended to the item name.
-                if (myData.RItem.ItemKbn == 3 && myData.ItemList != null && myData.ItemList.Count > 0)
+                if (myData.RItem.ItemKbn == (int)CommonFunction.ItemKbnEnum.Kaseki && myData.ItemList != null && myData.ItemList.Count > 0)
                 {
                     if (myData.ItemList[0].KasekiKbn == 0)
                     {
@@ -323,12 +323,12 @@ public class HomeItemObject : ManagerBase
                     txtTop.text += CommonFunction.GetRarelityName(myData.ItemList[0].RareKbn);
                     txtBottom1.text = CommonFunction.GetAbilityString(myData.ItemList[0].AbilityKbn1, myData.ItemList[0].Ability1);
                 }
-                if (myData.RItem.ItemKbn == 2)
+                if (myData.RItem.ItemKbn == (int)CommonFunction.ItemKbnEnum.Syohi)
                 {
                     txtBottom1.text = CommonFunction.GetAbilityString(myData.RItem.AbilityKbn, myData.RItem.Ability);
                     break;
                 }
-                if (myData.RItem.ItemKbn != 2 && myData.RItem.ItemKbn != 3 && !string.IsNullOrEmpty(myData.RItem.Description))
+                if (myData.RItem.ItemKbn != (int)CommonFunction.ItemKbnEnum.Syohi && myData.RItem.ItemKbn != (int)CommonFunction.ItemKbnEnum.Kaseki && !string.IsNullOrEmpty(myData.RItem.Description))
                 {
                     txtBottom1.text = "※詳細はアイテムずかんを参照";
                     break;
@@ -412,13 +412,13 @@ public class HomeItemObject : ManagerBase
                 txtNum.text = myData.SelCount.ToString();
                 txtHoldNum.text = "x" + myData.HoldNum.ToString();
                 txtBottom1.text = myData.RItem.Price.ToString("##,##0オル");
-                if (myData.RItem.ItemKbn == 3 && myData.ItemList != null && myData.ItemList.Count > 0)
+                if (myData.RItem.ItemKbn == (int)CommonFunction.ItemKbnEnum.Kaseki && myData.ItemList != null && myData.ItemList.Count > 0)
                 {
                     // For ItemKbn 3 the item's price is replaced by the price computed for the
                     // first entry of ItemList.
                     txtBottom1.text = CommonFunction.GetKasekiPrice(myData.ItemList[0]).ToString("##,##0オル");
                 }
-                if (myData.RItem.ItemKbn == 3 && myData.ItemList != null && myData.ItemList.Count > 0)
+                if (myData.RItem.ItemKbn == (int)CommonFunction.ItemKbnEnum.Kaseki && myData.ItemList != null && myData.ItemList.Count > 0)
                 {
                     if (myData.ItemList[0].KasekiKbn == 0)
                     {
@@ -437,7 +437,7 @@ public class HomeItemObject : ManagerBase
                 txtTop.text = myData.RItem.ItemNm;
                 txtNum.text = myData.SelCount.ToString();
                 txtHoldNum.text = "x" + myData.HoldNum.ToString();
-                if (myData.RItem.ItemKbn == 3 && myData.ItemList != null && myData.ItemList.Count > 0)
+                if (myData.RItem.ItemKbn == (int)CommonFunction.ItemKbnEnum.Kaseki && myData.ItemList != null && myData.ItemList.Count > 0)
                 {
                     if (myData.ItemList[0].KasekiKbn == 0)
                     {
@@ -452,7 +452,7 @@ public class HomeItemObject : ManagerBase
                     txtBottom2.gameObject.SetActive(true);
                     txtBottom2.text = CommonFunction.GetAbilityString(myData.ItemList[0].AbilityKbn1, myData.ItemList[0].Ability1);
                 }
-                if (myData.RItem.ItemKbn == 2)
+                if (myData.RItem.ItemKbn == (int)CommonFunction.ItemKbnEnum.Syohi)
                 {
                     txtBottom1.gameObject.SetActive(false);
                     txtBottom2.gameObject.SetActive(true);
@@ -467,7 +467,7 @@ public class HomeItemObject : ManagerBase
             case CommonFunction.ItemListWindowMode.Kaseki_4:
             case CommonFunction.ItemListWindowMode.Kaseki_5:
                 txtTop.text = myData.RItem.ItemNm;
-                if (myData.RItem.ItemKbn == 3 && myData.ItemList != null && myData.ItemList.Count > 0)
+                if (myData.RItem.ItemKbn == (int)CommonFunction.ItemKbnEnum.Kaseki && myData.ItemList != null && myData.ItemList.Count > 0)
                 {
                     if (myData.ItemList[0].KasekiKbn == 0)
                     {
@@ -521,7 +521,7 @@ public class HomeItemObject : ManagerBase
                 return 30000;
 
             default:
-                if (myData.RItem.ItemKbn == 3 && myData.ItemList != null && myData.ItemList.Count > 0)
+                if (myData.RItem.ItemKbn == (int)CommonFunction.ItemKbnEnum.Kaseki && myData.ItemList != null && myData.ItemList.Count > 0)
                 {
                     return myData.RItem.IconNo + myData.ItemList[0].RareKbn - 1;
                 }
@@ -688,7 +688,7 @@ public class HomeItemObject : ManagerBase
 
             case CommonFunction.ItemListWindowMode.Renkin:
                 // ItemKbn 2 toggles 0/1; anything else is capped by HoldNum.
-                if (myData.RItem.ItemKbn == 2)
+                if (myData.RItem.ItemKbn == (int)CommonFunction.ItemKbnEnum.Syohi)
                 {
                     maxVal = 1L;
                     if (iVal < 0L)

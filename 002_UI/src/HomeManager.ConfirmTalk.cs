@@ -777,7 +777,7 @@ public partial class HomeManager : ManagerBase
         switch (recRSENARIO.SenarioKbn)
         {
             //　文章モード（ウィンドウ上部右寄せ）
-            case 2:
+            case (int)CommonFunction.SenarioKbn.Bunsyo:
                 this.objTalkControls.objUnderBox.SetActive(true);
                 this.objTalkControls.objMiddleBox.SetActive(false);
                 this.objTalkControls.objUnderLine.SetActive(false);
@@ -788,7 +788,7 @@ public partial class HomeManager : ManagerBase
                 break;
 
             //　字幕＋名前モード（ウィンドウ下部黒幕付き）
-            case 3:
+            case (int)CommonFunction.SenarioKbn.Serif:
                 this.objTalkControls.objUnderBox.SetActive(true);
                 this.objTalkControls.objMiddleBox.SetActive(false);
                 this.objTalkControls.objUnderLine.SetActive(true);
@@ -799,7 +799,7 @@ public partial class HomeManager : ManagerBase
                 break;
 
             //　状況説明モード（ウィンドウ全体がテキストになる）
-            case 4:
+            case (int)CommonFunction.SenarioKbn.Jimaku:
                 this.objTalkControls.objUnderBox.SetActive(false);
                 this.objTalkControls.objUnderLine.SetActive(false);
                 this.objTalkControls.objMiddleBox.SetActive(true);
@@ -1003,7 +1003,7 @@ public partial class HomeManager : ManagerBase
         this.objTalkControls.hxtBunsyo.SetText(string.Empty);
 
         //　名前BOXを制御する
-        if (recRSENARIO.SenarioKbn == 3)
+        if (recRSENARIO.SenarioKbn == (int)CommonFunction.SenarioKbn.Serif)
         {
             // Names are only filled in for SenarioKbn 3, the only mode that shows the name line.
             switch (recRSENARIO.CharaCd)

@@ -141,16 +141,16 @@ public partial class HomeManager : ManagerBase
             case CommonFunction.DisplayKbnEnum.All:
                 break;
             case CommonFunction.DisplayKbnEnum.Kaseki:
-                rItemList.RemoveAll(val => val.ItemKbn != 3);
+                rItemList.RemoveAll(val => val.ItemKbn != (int)CommonFunction.ItemKbnEnum.Kaseki);
                 break;
             case CommonFunction.DisplayKbnEnum.Material:
-                rItemList.RemoveAll(val => val.ItemKbn != 1);
+                rItemList.RemoveAll(val => val.ItemKbn != (int)CommonFunction.ItemKbnEnum.Material);
                 break;
             case CommonFunction.DisplayKbnEnum.Syohi:
-                rItemList.RemoveAll(val => val.ItemKbn != 2);
+                rItemList.RemoveAll(val => val.ItemKbn != (int)CommonFunction.ItemKbnEnum.Syohi);
                 break;
             case CommonFunction.DisplayKbnEnum.Other:
-                rItemList.RemoveAll(val => val.ItemKbn != 10);
+                rItemList.RemoveAll(val => val.ItemKbn != (int)CommonFunction.ItemKbnEnum.Other);
                 break;
         }
         if (rItemList == null || rItemList.Count == 0)
@@ -162,7 +162,7 @@ public partial class HomeManager : ManagerBase
         {
             // ItemKbn 3 records each carry their own ability values, so each gets its own row and
             // is marked selected.
-            if (rRec.ItemKbn == 3)
+            if (rRec.ItemKbn == (int)CommonFunction.ItemKbnEnum.Kaseki)
             {
                 var tmpList = FindEITEM(rRec.ItemCd, eList);
                 for (var i = 0; i < tmpList.Count; i++)
@@ -253,16 +253,16 @@ public partial class HomeManager : ManagerBase
                 break;
             case CommonFunction.DisplayKbnEnum.Kaseki:
                 // The display filter removes entries from the caller's rList in place.
-                rList.RemoveAll(val => val.ItemKbn != 3);
+                rList.RemoveAll(val => val.ItemKbn != (int)CommonFunction.ItemKbnEnum.Kaseki);
                 break;
             case CommonFunction.DisplayKbnEnum.Material:
-                rList.RemoveAll(val => val.ItemKbn != 1);
+                rList.RemoveAll(val => val.ItemKbn != (int)CommonFunction.ItemKbnEnum.Material);
                 break;
             case CommonFunction.DisplayKbnEnum.Syohi:
-                rList.RemoveAll(val => val.ItemKbn != 2);
+                rList.RemoveAll(val => val.ItemKbn != (int)CommonFunction.ItemKbnEnum.Syohi);
                 break;
             case CommonFunction.DisplayKbnEnum.Other:
-                rList.RemoveAll(val => val.ItemKbn != 10);
+                rList.RemoveAll(val => val.ItemKbn != (int)CommonFunction.ItemKbnEnum.Other);
                 break;
         }
 
@@ -275,7 +275,7 @@ public partial class HomeManager : ManagerBase
         foreach (var rRec in rList)
         {
             // Only ItemKbn 3 rows are split per record, and only when isSplitKaseki is set.
-            if (rRec.ItemKbn == 3 && isSplitKaseki)
+            if (rRec.ItemKbn == (int)CommonFunction.ItemKbnEnum.Kaseki && isSplitKaseki)
             {
                 var tmpList = FindEITEM(rRec.ItemCd, eItemList);
                 for (var i = 0; i < tmpList.Count; i++)
@@ -804,14 +804,14 @@ public partial class HomeManager : ManagerBase
                 continue;
             }
 
-            if (r.ItemKbn == 1)
+            if (r.ItemKbn == (int)CommonFunction.ItemKbnEnum.Material)
             {
                 cost += (long)Mathf.Round(nowZairyolist.Count * r.Price * 0.8345124f);
                 //素材数取得
                 RZairyonokazu = RZairyonokazu + nowZairyolist.Count;
             }
 
-            if (r.ItemKbn == 3)
+            if (r.ItemKbn == (int)CommonFunction.ItemKbnEnum.Kaseki)
             {
                 for (var i = 0; i < nowZairyolist.Count; i++)
                 {
@@ -822,7 +822,7 @@ public partial class HomeManager : ManagerBase
             }
 
 
-            if (r.ItemKbn == 2 && r.ItemCd >= 1001 && r.ItemCd <= 1003)   //合成費消費アイテム
+            if (r.ItemKbn == (int)CommonFunction.ItemKbnEnum.Syohi && r.ItemCd >= 1001 && r.ItemCd <= 1003)   //合成費消費アイテム
             {
                 for (var i = 0; i < nowZairyolist.Count; i++)
                 {
@@ -832,7 +832,7 @@ public partial class HomeManager : ManagerBase
                 Rsyouhin++;
             }
 
-            if (r.ItemKbn == 2 && r.ItemCd >= 1200 && r.ItemCd <= 1201)  //フィルターはr.Ability/1000を合算する
+            if (r.ItemKbn == (int)CommonFunction.ItemKbnEnum.Syohi && r.ItemCd >= 1200 && r.ItemCd <= 1201)  //フィルターはr.Ability/1000を合算する
             {
                 for (var i = 0; i < nowZairyolist.Count; i++)
                 {
@@ -891,7 +891,7 @@ public partial class HomeManager : ManagerBase
 
         // Only the first ItemKbn 3 master row is used, though every record of that code adds to
         // mastery.
-        var kItem = rItem.Find(val => val.ItemKbn == 3);
+        var kItem = rItem.Find(val => val.ItemKbn == (int)CommonFunction.ItemKbnEnum.Kaseki);
         if (kItem != null && kItem.ItemCd > 0)
         {
             //歌石を投入している場合(歌石は１つだけ)
@@ -915,7 +915,7 @@ public partial class HomeManager : ManagerBase
         }
 
         //対象アビリティを持つ素材ｴﾝﾄﾘを別取り
-        var mItem = rItem.FindAll(val => val.ItemKbn == 1);
+        var mItem = rItem.FindAll(val => val.ItemKbn == (int)CommonFunction.ItemKbnEnum.Material);
         if (mItem != null && mItem.Count > 0)
         {
             foreach (var mRec in mItem)
@@ -927,7 +927,7 @@ public partial class HomeManager : ManagerBase
                 }
                 float abilityValue = mRec.Ability;
                 // AbilityKbn 3 materials count at 0.23 of their ability.
-                if (mRec.AbilityKbn == 3)
+                if (mRec.AbilityKbn == (int)CommonFunction.AbilityKbnEnum.Spd_Phy)
                 {
                     abilityValue = abilityValue * 0.23f;
                 }

@@ -65,7 +65,7 @@ public partial class HomeManager : ManagerBase
 		List<RenkinInfo> tempList = new List<RenkinInfo>();
 		// When a crystal is among the materials, its rule decides the result, and the equipment
 		// rule below is used only if the crystal pass returns nothing.
-		RITEM kItem = rItem.Find(rItem1 => rItem1.ItemKbn == 3);	//魔晶石の配合は例外的
+		RITEM kItem = rItem.Find(rItem1 => rItem1.ItemKbn == (int)CommonFunction.ItemKbnEnum.Kaseki);	//魔晶石の配合は例外的
 		if (kItem != null)
 		{
 			List<EITEM> temp = eList.FindAll(val => val.ItemCd == kItem.ItemCd);
@@ -116,7 +116,7 @@ public partial class HomeManager : ManagerBase
 		}
 
 		tempList = new List<RenkinInfo>();
-		List<RITEM> mItems = rItem.FindAll(val => val.ItemKbn == 1);	//剣，盾，杖の配合
+		List<RITEM> mItems = rItem.FindAll(val => val.ItemKbn == (int)CommonFunction.ItemKbnEnum.Material);	//剣，盾，杖の配合
 		if (mItems != null && mItems.Count > 0)
 		{
 			// The loop runs in reverse, so the group order, and with it the tie winner below,
@@ -314,7 +314,7 @@ public partial class HomeManager : ManagerBase
 		long sumPrice = 0;
 
 		//魔晶石の成功率
-		RITEM kItem = rItem.Find(rItem1 => rItem1.ItemKbn == 3);	//魔晶石の配合は例外的
+		RITEM kItem = rItem.Find(rItem1 => rItem1.ItemKbn == (int)CommonFunction.ItemKbnEnum.Kaseki);	//魔晶石の配合は例外的
 		if (kItem != null)
 		{
 			List<EITEM> temp = eList.FindAll(val => val.ItemCd == kItem.ItemCd);
@@ -347,7 +347,7 @@ public partial class HomeManager : ManagerBase
 		}
 
 		//錬金用装備の成功率
-		List<RITEM> mItems = rItem.FindAll(val => val.ItemKbn == 1);	//剣，盾，杖の配合
+		List<RITEM> mItems = rItem.FindAll(val => val.ItemKbn == (int)CommonFunction.ItemKbnEnum.Material);	//剣，盾，杖の配合
 		if (mItems != null && mItems.Count > 0)
 		{
 			foreach (RITEM rItem1 in mItems)
@@ -460,7 +460,7 @@ public partial class HomeManager : ManagerBase
 
 		//対象に錬金具か文字列属以外が含まれていないかチェック
 		List<TITEM> temp = tItem.FindAll(val => 
-			val.RItem != null && (val.RItem.ItemKbn == 1 || val.RItem.ItemKbn == 3) && 
+			val.RItem != null && (val.RItem.ItemKbn == (int)CommonFunction.ItemKbnEnum.Material || val.RItem.ItemKbn == (int)CommonFunction.ItemKbnEnum.Kaseki) && 
 			val.SelCount > 0);
 		if (temp == null || temp.Count == 0)
 		{
@@ -553,7 +553,7 @@ public partial class HomeManager : ManagerBase
 
 		//素材で使う塑は、各アイテムのLvを下げてまたは消滅させる
 		//ここから魔晶石配合（魔晶石の配合は例外処理）
-		RITEM kRItem = rItem.Find(rItem1 => rItem1.ItemKbn == 3);	//魔晶石の配合は例外的
+		RITEM kRItem = rItem.Find(rItem1 => rItem1.ItemKbn == (int)CommonFunction.ItemKbnEnum.Kaseki);	//魔晶石の配合は例外的
 		if (kRItem != null && eList != null && eList.Count > 0)
 		{
 			List<EITEM> ltemp = eList.FindAll(val => val.ItemCd == kRItem.ItemCd);
@@ -585,7 +585,7 @@ public partial class HomeManager : ManagerBase
 
 		//錬金素材分類の処理（魔晶石の配合は含まない）
 		int cnt = 0;
-		List<RITEM> delItems = rItem.FindAll(val => val.ItemKbn == 1 || val.ItemKbn == 2);
+		List<RITEM> delItems = rItem.FindAll(val => val.ItemKbn == (int)CommonFunction.ItemKbnEnum.Material || val.ItemKbn == (int)CommonFunction.ItemKbnEnum.Syohi);
 		if (delItems != null && delItems.Count > 0)
 		{
 			foreach (RITEM rRec in delItems)

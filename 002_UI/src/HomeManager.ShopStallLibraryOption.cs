@@ -429,7 +429,7 @@ public partial class HomeManager : ManagerBase
         }
 
         // アイテムアイコン取得
-        if (rItem.ItemKbn == 3 && obj.SaleList != null && obj.SaleList.Count == 1)
+        if (rItem.ItemKbn == (int)CommonFunction.ItemKbnEnum.Kaseki && obj.SaleList != null && obj.SaleList.Count == 1)
         {
             StartCoroutine(CommonFunction.LoadSpriteToImageAsync(obj.imgItem, "icon/img_item_" + (rItem.IconNo + obj.SaleList[0].RareKbn - 1).ToString() + "_x16", null));
         }
@@ -951,7 +951,7 @@ public partial class HomeManager : ManagerBase
         long price = 0;
         // ItemKbn 3 items are priced from the item row itself; others use the base price scaled by
         // PriceRate.
-        if (rItem.ItemKbn != 3)
+        if (rItem.ItemKbn != (int)CommonFunction.ItemKbnEnum.Kaseki)
         {
             price = CommonFunction.GetPrice(rItem.Price, myTStatus.PriceRate);
         }

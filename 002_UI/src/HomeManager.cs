@@ -423,10 +423,10 @@ public partial class HomeManager : ManagerBase {
 				RITEM r = rList.Find(val => val.ItemCd == saleList[ix].ItemCd);
 				// Items of kind 3 are priced from the owned record itself. All other kinds use the
 				// master price scaled by PriceRate.
-				if (r != null && r.ItemKbn != 3) {
+				if (r != null && r.ItemKbn != (int)CommonFunction.ItemKbnEnum.Kaseki) {
 					rotenOr += CommonFunction.GetPrice(r.Price, myTStatus.PriceRate);
 				}
-				if (r != null && r.ItemKbn == 3) {
+				if (r != null && r.ItemKbn == (int)CommonFunction.ItemKbnEnum.Kaseki) {
 					rotenOr += CommonFunction.GetKasekiPrice(saleList[ix]);
 				}
 			}

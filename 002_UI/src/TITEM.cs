@@ -43,7 +43,7 @@ public class TITEM : System.IComparable<TITEM>
             {
                 return -1;
             }
-            else if(this.RItem.ItemCd == other.RItem.ItemCd && this.RItem.ItemKbn == 3)
+            else if(this.RItem.ItemCd == other.RItem.ItemCd && this.RItem.ItemKbn == (int)CommonFunction.ItemKbnEnum.Kaseki)
             {
                 if (tmpMaxTime > tmpOtherTime)
                 {
