@@ -114,7 +114,7 @@ public class BattleDamagePopupper : MonoBehaviour
         {
             //　2回出す
             Stop();
-            gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+            gameObject.transform.localScale = Vector3.one;
             // A non-numeric damage string goes through CommonFunction.ToLong before doubling.
             var damage = CommonFunction.ToLong(tmpDamage) * 2;
             ShowDamage(damage.ToString(), tmpDispPosition + new Vector3(0, 0.25f, 0f), tmpTopColor, tmpBottomColor, tmpIsCritical);
@@ -202,7 +202,7 @@ public class BattleDamagePopupper : MonoBehaviour
             }
         }
 
-        gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+        gameObject.transform.localScale = Vector3.one;
 
         isCriMode = isCritical;
         if (isCritical)

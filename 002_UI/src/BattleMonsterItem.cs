@@ -43,7 +43,7 @@ public class BattleMonsterItem : MonoBehaviour {
         imgMonster.color = Color.white;
         iTween.Stop(gameObject);
         objPivotParent.transform.localScale = new Vector3(scale, scale, scale);
-        gameObject.transform.localScale = new Vector3(1f, 1f, 1f);    
+        gameObject.transform.localScale = Vector3.one;    
         if (CommonManager.IsSkipEffect == false)
         {
         CommonFunction.DoMotion_ShakeScale(gameObject, 0.1f, 0.1f, 0.5f);
@@ -56,7 +56,7 @@ public class BattleMonsterItem : MonoBehaviour {
     {
         yield return new WaitForSeconds(waitTime);
         objPivotParent.transform.localScale = new Vector3(scale, scale, scale);
-        gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+        gameObject.transform.localScale = Vector3.one;
         if (this.gameObject.activeSelf == true)
         {
             imgMonster.color = Color.black;
@@ -110,7 +110,7 @@ public class BattleMonsterItem : MonoBehaviour {
             StopCoroutine(wCrn);
             wCrn = null;
             // A cancelled flash leaves the sprite fully transparent rather than black.
-            imgMonster.color = new Color(0f, 0f, 0f, 0f);
+            imgMonster.color = Color.clear;
         }
     }
 

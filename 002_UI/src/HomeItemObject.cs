@@ -137,9 +137,9 @@ public class HomeItemObject : ManagerBase
                             break;
                     }
                 }
-                outTop.effectColor = new Color(0f, 0f, 0f, 1f);
+                outTop.effectColor = Color.black;
                 txtBottom1.color = new Color(1f, 0.91764706f, 0.7411765f, 1f);
-                outBottom.effectColor = new Color(0f, 0f, 0f, 1f);
+                outBottom.effectColor = Color.black;
                 return;
 
             case 1:
@@ -385,7 +385,7 @@ public class HomeItemObject : ManagerBase
                 // Items with no history entry show their icon as a black silhouette.
                 if (myData.EItem_History == null || myData.EItem_History.ItemCd == 0)
                 {
-                    imgIcon.color = new Color(0f, 0f, 0f, 1f);
+                    imgIcon.color = Color.black;
                     break;
                 }
                 break;
@@ -397,7 +397,7 @@ public class HomeItemObject : ManagerBase
                 // A negative ItemSeq marks an unregistered monster, shown as a silhouette.
                 if (myData.ItemSeq < 0)
                 {
-                    imgIcon.color = new Color(0f, 0f, 0f, 1f);
+                    imgIcon.color = Color.black;
                     break;
                 }
                 break;

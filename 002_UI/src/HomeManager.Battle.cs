@@ -547,8 +547,8 @@ public partial class HomeManager : ManagerBase
 			objBattleControls.objMonsterHidePos.transform.position.z);
 		objBattleControls.objMonster.transform.position = new Vector3(startPos.x, startPos.y, startPos.z);
 		objBattleControls.objMonster.SetActive(true);
-		objBattleControls.imgMonster.color = new Color(0f, 0f, 0f, 0f);
-		objBattleControls.imgHpBarBase.color = new Color(0f, 0f, 0f, 0f);
+		objBattleControls.imgMonster.color = Color.clear;
+		objBattleControls.imgHpBarBase.color = Color.clear;
 		objBattleControls.imgHpBar.color = new Color(1f, 1f, 1f, 0f);
 		objBattleControls.imgHpBar.fillAmount = 1f;
 		objBattleControls.txtTarget.text = string.Empty;
@@ -645,11 +645,11 @@ public partial class HomeManager : ManagerBase
 		objBattleControls.imgMonster.sprite = targetMonster.sprMonster;
 		Vector3 defaultScale = new Vector3(targetMonster.recRMONSTER.Scale, targetMonster.recRMONSTER.Scale, 1f);
 		objBattleControls.objMonster_PivotParent.transform.localScale = defaultScale;
-		objBattleControls.imgMonster.color = new Color(0f, 0f, 0f, 0f);
+		objBattleControls.imgMonster.color = Color.clear;
 		// Scales the HP bar base by the inverse of the monster's scale, so the bar keeps a steady
 		// on-screen size. For example, Scale 1.7 gives 0.5/1.7*0.9, which is about 0.26.
 		float hScale = (0.5f / targetMonster.recRMONSTER.Scale) * 0.9f;
-		this.objBattleControls.imgHpBar.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+		this.objBattleControls.imgHpBar.gameObject.transform.localScale = Vector3.one;
 		this.objBattleControls.imgHpBarBase.gameObject.transform.localScale = new Vector3(1f, hScale, 1f);
 
 		// X軸だけを利用して時間内に着ければよし
@@ -727,9 +727,9 @@ public partial class HomeManager : ManagerBase
 		}
 
 		// 数値を確定
-		objBattleControls.imgMonster.color = new Color(0f, 0f, 0f, 1f);
-		objBattleControls.imgHpBar.color = new Color(1f, 1f, 1f, 1f);
-		objBattleControls.imgHpBarBase.color = new Color(0f, 0f, 0f, 1f);
+		objBattleControls.imgMonster.color = Color.black;
+		objBattleControls.imgHpBar.color = Color.white;
+		objBattleControls.imgHpBarBase.color = Color.black;
 		objBattleControls.objMonster_PivotParent.transform.localScale = defaultScale;
 		objBattleControls.objMonster.transform.position = new Vector3(objBattleControls.BasePos.x, objBattleControls.BasePos.y, objBattleControls.BasePos.z);
 		objBattleControls.txtTarget.text = "バトル中！\r\n" + "vs " + targetMonster.recRMONSTER.MonsterNm;
@@ -1345,7 +1345,7 @@ public partial class HomeManager : ManagerBase
 		objBattleControls.hitRoutines = new List<Coroutine>();
 
 		objBattleControls.objBossTimer.SetActive(false);
-		this.objBattleControls.imgHpBar.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+		this.objBattleControls.imgHpBar.gameObject.transform.localScale = Vector3.one;
 		if (objBattleControls.bossRoutine != null)
 		{
 			StopCoroutine(objBattleControls.bossRoutine);

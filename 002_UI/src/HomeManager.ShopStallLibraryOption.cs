@@ -370,7 +370,7 @@ public partial class HomeManager : ManagerBase
         obj.objItem.SetActive(false);
         // The alpha is set to zero so the old icon stays hidden until the async load sets a new
         // sprite. The load is expected to restore the colour.
-        obj.imgItem.color = new Color(0, 0, 0, 0);
+        obj.imgItem.color = Color.clear;
         obj.imgItem.sprite = null;
         obj.imgUnlock_Quest.sprite = null;
         obj.imgUnlock_Apple.sprite = null;
@@ -875,7 +875,7 @@ public partial class HomeManager : ManagerBase
             return;
         }
 
-        objRotenControls.imgHeart.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+        objRotenControls.imgHeart.gameObject.transform.localScale = Vector3.one;
         iTween.Stop(objRotenControls.imgHeart.gameObject);
         CommonFunction.DoMotion_ZoomPunch(objRotenControls.imgHeart.gameObject, 2, 0.25f);
     }

@@ -128,7 +128,7 @@ public partial class HomeManager : ManagerBase {
 
 		SetHomeEffect();
 
-		Camera.main.backgroundColor = new Color(0f, 0f, 0f, 0f);
+		Camera.main.backgroundColor = Color.clear;
 		CommonManager.IsBusy = false;
 
 		EndLoad();
