@@ -1061,8 +1061,7 @@ public partial class HomeManager : ManagerBase
 		}
 
 
-		CommonFunction.BattleMode bm = BattleMode;
-			switch(bm)
+			switch(BattleMode)
 			{
 				case CommonFunction.BattleMode.NormalBattle:
 

@@ -638,8 +638,7 @@ public partial class HomeManager : ManagerBase {
 	private DateTime GetNowDate() {
 		// Current time is the fetched real time plus seconds since app start. Before a fetch it
 		// stays near DateTime.MinValue, and callers treat that year as "no time".
-		DateTime nt = CommonManager.myRealTime.AddSeconds(Time.realtimeSinceStartup);
-		return nt;
+		return CommonManager.myRealTime.AddSeconds(Time.realtimeSinceStartup);
 	}
 
 	/// <summary>
