@@ -805,7 +805,7 @@ public class CommonFunction
     /// 露店で呼び込みに使用する文字列リスト
     /// </summary>
     /// <returns></returns>
-    public static List<string> GetRotenSeifList(bool isEmpty)
+    public static List<string> GetRotenSerifList(bool isEmpty)
     {
         List<string> result = new List<string>();
         if (isEmpty == false)//在庫がある場合

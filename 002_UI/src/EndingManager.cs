@@ -104,7 +104,7 @@ public class EndingManager : ManagerBase
         if(isBeginRoll)
         {
             isBeginRoll = false;
-            BeginStafffRoll();
+            BeginStaffRoll();
         }
 
         // The final panel appears only when both lines have run out. If there are fewer than two
@@ -139,7 +139,7 @@ public class EndingManager : ManagerBase
     /// <summary>
     /// Character motion loops for the whole scene. An empty list starts no text.
     /// </summary>
-    private void BeginStafffRoll()
+    private void BeginStaffRoll()
     {
         StartCoroutine(DoCharacterAction());
 

@@ -288,7 +288,7 @@ public class HomeItemObject : ManagerBase
     }
 
     /// <summary>
-    /// maxVal is the quantity cap ChangeNum applies in Roten modes. Assumes RItem, or RMonter /
+    /// maxVal is the quantity cap ChangeNum applies in Roten modes. Assumes RItem, or RMonster /
     /// RSenario_List in the library modes, is set for the current mode.
     /// </summary>
     public void ShowData(TITEM useData, long maxVal)
@@ -391,9 +391,9 @@ public class HomeItemObject : ManagerBase
                 break;
 
             case CommonFunction.ItemListWindowMode.MonsterLibrary:
-                txtTop.text = myData.RMonter.MonsterNm;
+                txtTop.text = myData.RMonster.MonsterNm;
                 txtBottom1.text = myData.Tag;
-                txtHoldNum.text = "No." + myData.RMonter.MonsterNo.ToString();
+                txtHoldNum.text = "No." + myData.RMonster.MonsterNo.ToString();
                 // A negative ItemSeq marks an unregistered monster, shown as a silhouette.
                 if (myData.ItemSeq < 0)
                 {
@@ -515,7 +515,7 @@ public class HomeItemObject : ManagerBase
         switch (myMode)
         {
             case CommonFunction.ItemListWindowMode.MonsterLibrary:
-                return myData.RMonter.MonsterNo;
+                return myData.RMonster.MonsterNo;
 
             case CommonFunction.ItemListWindowMode.SenarioLibrary:
                 return 30000;

@@ -338,7 +338,7 @@ public partial class HomeManager : ManagerBase
         {
             TITEM newRec = new TITEM();
             newRec.ItemCd = rRec.ItemCd;
-            newRec.RMonter = rRec;
+            newRec.RMonster = rRec;
             newRec.RItem = rItemList.Find(val => val.ItemCd == newRec.ItemCd);
             objItemListControls.TItems.Add(newRec);
         }

@@ -211,7 +211,7 @@ public partial class HomeManager : ManagerBase
 				objItemListControls.btnDetail_Decide.interactable = false;
 				break;
 			case CommonFunction.ItemListWindowMode.MonsterLibrary:
-				objItemListControls.txtDetail_Name.text = rec.RMonter.MonsterNm;
+				objItemListControls.txtDetail_Name.text = rec.RMonster.MonsterNm;
 				if(rec.RItem != null)
 				{
 				objItemListControls.txtDetail_Desc.text = rec.RItem.Description;

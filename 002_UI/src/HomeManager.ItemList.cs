@@ -605,7 +605,7 @@ public partial class HomeManager : ManagerBase
 				TITEM tItem = objItemListControls.TItems.Find(val => val.ItemCd == rec.ItemCd);
 				if (tItem != null)
 				{
-					tItem.RMonter = rec;
+					tItem.RMonster = rec;
 				}
 			}
 		}
@@ -686,7 +686,7 @@ public partial class HomeManager : ManagerBase
 				case (int)CommonFunction.ItemKbnEnum.Material:
 					//モンスター出現階、もしくはシュギョーのとう
 
-					if( tItem.RMonter != null)
+					if( tItem.RMonster != null)
                     {
 						// A Material with a monster link but no acquisition history is shown as
 						// coming from the training tower; once acquired it shows the monster drop
@@ -697,7 +697,7 @@ public partial class HomeManager : ManagerBase
                         }
 						else
                         {
-							locationStr = tItem.RMonter.MonsterNm + "のドロップ";
+							locationStr = tItem.RMonster.MonsterNm + "のドロップ";
 						}
 					}
 					break;
@@ -734,13 +734,13 @@ public partial class HomeManager : ManagerBase
 
 
 			//モンスター登録情報がある場合は、出現情報を加える
-			if( tItem.RItem.ItemKbn == (int)CommonFunction.ItemKbnEnum.Material && tItem.RMonter != null)
+			if( tItem.RItem.ItemKbn == (int)CommonFunction.ItemKbnEnum.Material && tItem.RMonster != null)
             {
 				List<int> floorNoList = new List<int>();
-				floorNoList.Add(tItem.RMonter.FloorNo1);
-				floorNoList.Add(tItem.RMonter.FloorNo2);
-				floorNoList.Add(tItem.RMonter.FloorNo3);
-				floorNoList.Add(tItem.RMonter.FloorNo4);
+				floorNoList.Add(tItem.RMonster.FloorNo1);
+				floorNoList.Add(tItem.RMonster.FloorNo2);
+				floorNoList.Add(tItem.RMonster.FloorNo3);
+				floorNoList.Add(tItem.RMonster.FloorNo4);
 
 				// If all four floors are 0 the list is empty and floorNoList[0] throws, so a
 				// monster row needs at least one non-zero floor.
@@ -756,7 +756,7 @@ public partial class HomeManager : ManagerBase
 
 				}
 
-				tItem.RItem.Description = floorStr + "階に出現する" + tItem.RMonter.MonsterNm + "から入手可能";
+				tItem.RItem.Description = floorStr + "階に出現する" + tItem.RMonster.MonsterNm + "から入手可能";
 			}
 
 
@@ -844,17 +844,17 @@ public partial class HomeManager : ManagerBase
 		List<EITEM_HISTORY> his = myDBManager.SelectEItemHistoryList(string.Empty);
 		if (his == null) { his = new List<EITEM_HISTORY>(); }
 
-		// Every TItem is assumed to carry RMonter from the monster extraction; RItem can be null
+		// Every TItem is assumed to carry RMonster from the monster extraction; RItem can be null
 		// and is checked separately.
 		for ( int i = 0; i < objItemListControls.TItems.Count; i++)
 		{
 			TITEM tItem = objItemListControls.TItems[i];
 
 			List<int> floorNoList = new List<int>();
-			floorNoList.Add(tItem.RMonter.FloorNo1);
-			floorNoList.Add(tItem.RMonter.FloorNo2);
-			floorNoList.Add(tItem.RMonter.FloorNo3);
-			floorNoList.Add(tItem.RMonter.FloorNo4);
+			floorNoList.Add(tItem.RMonster.FloorNo1);
+			floorNoList.Add(tItem.RMonster.FloorNo2);
+			floorNoList.Add(tItem.RMonster.FloorNo3);
+			floorNoList.Add(tItem.RMonster.FloorNo4);
 
 			floorNoList.RemoveAll(val => val == 0);
 			floorNoList.Sort();
@@ -886,7 +886,7 @@ public partial class HomeManager : ManagerBase
 			int minFloor = floorNoList[0];
 			if( myStatus.MaxFloorNo < minFloor)
             {
-				tItem.RMonter.MonsterNm = "？？？？？";
+				tItem.RMonster.MonsterNm = "？？？？？";
 				tItem.Tag = "ー";
 
 				// ItemSeq -1 marks a masked monster; unlike the item encyclopedia, these entries
@@ -914,9 +914,9 @@ public partial class HomeManager : ManagerBase
 	/// </summary>
 	private void ShowItemData_ForRoten(CommonFunction.SortKbnEnum sortKbn, CommonFunction.DisplayKbnEnum displayKbn)
 	{
-		StartCoroutine(ShowItemData_ShowItemData_ForRoten_Routine(sortKbn, displayKbn));
+		StartCoroutine(ShowItemData_ForRoten_Routine(sortKbn, displayKbn));
 	}
-	private IEnumerator ShowItemData_ShowItemData_ForRoten_Routine(CommonFunction.SortKbnEnum sortKbn, CommonFunction.DisplayKbnEnum displayKbn)
+	private IEnumerator ShowItemData_ForRoten_Routine(CommonFunction.SortKbnEnum sortKbn, CommonFunction.DisplayKbnEnum displayKbn)
 	{
 
 		yield return null;

@@ -840,7 +840,7 @@ public partial class HomeManager : ManagerBase
         objRotenControls.objSerif_Left.SetActive(false);
         objRotenControls.objSerif_Right.SetActive(false);
 
-        List<string> msgList = CommonFunction.GetRotenSeifList(!isExistItem);
+        List<string> msgList = CommonFunction.GetRotenSerifList(!isExistItem);
         int idx = UnityEngine.Random.Range(0, msgList.Count);
         txt.text = msgList[idx];
 

@@ -55,13 +55,13 @@ public class TITEM : System.IComparable<TITEM>
                 }
             }
         }
-        else if(this.RMonter != null && other.RMonter != null)
+        else if(this.RMonster != null && other.RMonster != null)
         {
-            if(this.RMonter.MonsterNo > other.RMonter.MonsterNo)
+            if(this.RMonster.MonsterNo > other.RMonster.MonsterNo)
             {
                 return 1;
             }
-            else if (this.RMonter.MonsterNo < other.RMonter.MonsterNo)
+            else if (this.RMonster.MonsterNo < other.RMonster.MonsterNo)
             {
                 return -1;
             }
@@ -88,7 +88,7 @@ public class TITEM : System.IComparable<TITEM>
 
     public RITEM RItem { get; set; }
 
-    public RMONSTER RMonter { get; set; }
+    public RMONSTER RMonster { get; set; }
 
     public EITEM_HISTORY EItem_History { get; set; }
 
