@@ -80,20 +80,20 @@ public class HomeChibiCharaManager : ManagerBase
         base.gameObject.transform.position = objBasePos.transform.position;
         switch (actionKbn)
         {
-            case 0:
+            case (int)CommonFunction.ActionKbn.Wait:
                 CharacterAnimator.SetInteger("ActionKbn", setActionKbn);
                 break;
-            case 1:
+            case (int)CommonFunction.ActionKbn.Left:
                 CharacterAnimator.SetInteger("ActionKbn", setActionKbn);
                 break;
-            case 11:
+            case (int)CommonFunction.ActionKbn.Open:
                 CharacterAnimator.SetInteger("ActionKbn", setActionKbn);
                 break;
             // Code 10 hops by moving the transform rather than through the Animator parameter.
-            case 10:
+            case (int)CommonFunction.ActionKbn.Jump:
                 jumpRoutine = StartCoroutine(DoJump());
                 return;
-            case 4:
+            case (int)CommonFunction.ActionKbn.Hide:
                 objBasePos.SetActive(false);
                 break;
             default:
@@ -107,7 +107,7 @@ public class HomeChibiCharaManager : ManagerBase
     /// </summary>
     private IEnumerator DoJump()
     {
-        if (actionKbn != 10)
+        if (actionKbn != (int)CommonFunction.ActionKbn.Jump)
         {
             yield break;
         }
@@ -126,7 +126,7 @@ public class HomeChibiCharaManager : ManagerBase
         yield return new WaitForSeconds(0.1f);
         yield return new WaitForSeconds(0.1f);
         // SetActionKbn stops the loop when the code changes, so only one loop runs at a time.
-        if (actionKbn != 10)
+        if (actionKbn != (int)CommonFunction.ActionKbn.Jump)
         {
             yield break;
         }

@@ -117,19 +117,19 @@ public class HomeItemObject : ManagerBase
                 {
                     switch (myData.ItemList[0].RareKbn)
                     {
-                        case 1:
+                        case (int)CommonFunction.RareKbnEnum.Normal:
                             txtTop.color = new Color(0.53333336f, 0.9137255f, 0.33333334f, 1f);
                             break;
-                        case 2:
+                        case (int)CommonFunction.RareKbnEnum.Rare:
                             txtTop.color = new Color(0.5294118f, 0.8745098f, 1f, 1f);
                             break;
-                        case 3:
+                        case (int)CommonFunction.RareKbnEnum.HyperRare:
                             txtTop.color = new Color(0.8980392f, 0.5372549f, 1f, 1f);
                             break;
-                        case 4:
+                        case (int)CommonFunction.RareKbnEnum.Special:
                             txtTop.color = new Color(1f, 0.47843137f, 0.47843137f, 1f);
                             break;
-                        case 5:
+                        case (int)CommonFunction.RareKbnEnum.Legend:
                             txtTop.color = new Color(1f, 0.9411765f, 0.16862746f, 1f);
                             break;
                         default:
@@ -152,19 +152,19 @@ public class HomeItemObject : ManagerBase
                 {
                     switch (myData.ItemList[0].RareKbn)
                     {
-                        case 1:
+                        case (int)CommonFunction.RareKbnEnum.Normal:
                             txtTop.color = new Color(0.09803922f, 0.28627452f, 0f, 1f);
                             break;
-                        case 2:
+                        case (int)CommonFunction.RareKbnEnum.Rare:
                             txtTop.color = new Color(0.07450981f, 0.21176471f, 0.85882354f, 1f);
                             break;
-                        case 3:
+                        case (int)CommonFunction.RareKbnEnum.HyperRare:
                             txtTop.color = new Color(0.42745098f, 0.019607844f, 0.54509807f, 1f);
                             break;
-                        case 4:
+                        case (int)CommonFunction.RareKbnEnum.Special:
                             txtTop.color = new Color(0.79607844f, 0.03529412f, 0.03529412f, 1f);
                             break;
-                        case 5:
+                        case (int)CommonFunction.RareKbnEnum.Legend:
                             txtTop.color = new Color(0.42352942f, 0.44705883f, 0f, 1f);
                             break;
                         default:

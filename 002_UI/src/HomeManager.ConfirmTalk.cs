@@ -543,7 +543,7 @@ public partial class HomeManager : ManagerBase
             //　一回目の場合は名前を取得したので１に更新しておく
             switch (this.processSenarioCd)
             {
-                case 1:
+                case (int)CommonFunction.SenarioCd.Opening:
 
                     this.myStatus.StoryNo = 1;
                     this.UpdateData(this.myStatus);

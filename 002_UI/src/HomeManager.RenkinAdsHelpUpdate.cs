@@ -324,19 +324,19 @@ public partial class HomeManager : ManagerBase
 				{
 					switch (rec.RareKbn)
 					{
-					case 1:
+					case (int)CommonFunction.RareKbnEnum.Normal:
 						success += 15f;
 						break;
-					case 2:
+					case (int)CommonFunction.RareKbnEnum.Rare:
 						success += 35f;
 						break;
-					case 3:
+					case (int)CommonFunction.RareKbnEnum.HyperRare:
 						success += 50f;
 						break;
-					case 4:
+					case (int)CommonFunction.RareKbnEnum.Special:
 						success += 70f;
 						break;
-					case 5:
+					case (int)CommonFunction.RareKbnEnum.Legend:
 						success += 95f;
 						break;
 					}
