@@ -1205,7 +1205,7 @@ public partial class HomeManager : ManagerBase
         else if (dat.KasekiKbn > 0)
         {
             string strKase = "２";
-            if (dat.KasekiKbn == 0x04)
+            if (dat.KasekiKbn == (int)CommonFunction.KasekiRoomAny.Right)
             {
                 strKase = "３";
             }
@@ -1215,7 +1215,7 @@ public partial class HomeManager : ManagerBase
         else if (dat.SaleKbn > 0)
         {
             string strSale = "３";
-            if (dat.SaleKbn == 0x08)
+            if (dat.SaleKbn == (int)CommonFunction.SaleKbn.No04)
             {
                 strSale = "４";
             }

@@ -118,7 +118,7 @@ public partial class HomeManager : ManagerBase
             string addStr = "２";
             // Only KasekiKbn 4 is shown as slot 3; any other positive value is shown as slot 2,
             // although the value itself is ORed into the status bits.
-            if (rQuest.KasekiKbn == 4)
+            if (rQuest.KasekiKbn == (int)CommonFunction.KasekiRoomAny.Right)
             {
                 addStr = "３";
             }
