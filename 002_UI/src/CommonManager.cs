@@ -77,14 +77,14 @@ public class CommonManager : ManagerBase
         this.InitializeScene();
 
         // ロード中処理に入る
-        StartCoroutine(this.LoadSceneForCoroutine("scnTitle"));
+        StartCoroutine(this.LoadSceneForCoroutine(CommonFunction.C_SceneName_Title));
     }
 
     private void InitializeData()
     {
         // GetInt returns 0 when the key is missing, so a fresh install, or cleared PlayerPrefs,
         // wipes every table before the schema check recreates them.
-        int enableDB = PlayerPrefs.GetInt("OpenTheDoor1_init");
+        int enableDB = PlayerPrefs.GetInt(CommonFunction.C_SaveKey_Init);
 
         var myDBManager = DBManager.GetInstance();
 
@@ -93,7 +93,7 @@ public class CommonManager : ManagerBase
             // This must run before DBChecker.Execute so the tables are rebuilt from the current
             // definitions.
             DBChecker.DeleteAll(myDBManager.GetDynamicManager());
-            PlayerPrefs.SetInt("OpenTheDoor1_init", 1);
+            PlayerPrefs.SetInt(CommonFunction.C_SaveKey_Init, 1);
             PlayerPrefs.Save();
         }
 
@@ -153,7 +153,7 @@ public class CommonManager : ManagerBase
         // 登録があれば取得してくる
         try
         {
-            isSkipEffect = PlayerPrefs.GetInt("OpenTheDoor1_option_effect");
+            isSkipEffect = PlayerPrefs.GetInt(CommonFunction.C_SaveKey_OptionEffect);
         }
         catch (System.Exception ee)
         {
@@ -178,9 +178,9 @@ public class CommonManager : ManagerBase
     {
         // Clears any gameplay scene that is already loaded so the title loads alone on top of this
         // one.
-        UnloadScene("scnTitle");
-        UnloadScene("scnHome");
-        UnloadScene("scnEnding");
+        UnloadScene(CommonFunction.C_SceneName_Title);
+        UnloadScene(CommonFunction.C_SceneName_Home);
+        UnloadScene(CommonFunction.C_SceneName_Ending);
     }
 
     // シーンを非同期でロードする場合
@@ -355,7 +355,7 @@ public class CommonManager : ManagerBase
                 // The saved time is the fetched time plus seconds since startup; e.g. 10:00:00
                 // fetched and 125.0 seconds of play gives 10:02:05.
                 var workStr = CommonManager.myRealTime.AddSeconds(Time.realtimeSinceStartup).ToString("yyyy-MM-dd-HH-mm-ss");
-                PlayerPrefs.SetString("OpenTheDoor1_date", workStr);
+                PlayerPrefs.SetString(CommonFunction.C_SaveKey_OutDt, workStr);
             }
 
             PlayerPrefs.Save();
@@ -398,7 +398,7 @@ public class CommonManager : ManagerBase
             if (CommonManager.myRealTime.Year != System.DateTime.MinValue.Year)
             {
                 var workStr = CommonManager.myRealTime.AddSeconds(Time.realtimeSinceStartup).ToString("yyyy-MM-dd-HH-mm-ss");
-                PlayerPrefs.SetString("OpenTheDoor1_date", workStr);
+                PlayerPrefs.SetString(CommonFunction.C_SaveKey_OutDt, workStr);
             }
 
             Debug.Log("Saved");

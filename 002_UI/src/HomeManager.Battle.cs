@@ -236,7 +236,7 @@ public partial class HomeManager : ManagerBase
 	private void ShowTutorial(CommonFunction.HelpKbn kbn)
 	{
 		// チュートリアルを見た履歴を取得する
-		int historyValue = PlayerPrefs.GetInt("OpenTheDoor1_tutorial");
+		int historyValue = PlayerPrefs.GetInt(CommonFunction.C_SaveKey_Tutorial);
 
 		// 指定された内容をチュートリアル見た判定とする
 		int judgeValue = (int)kbn;
@@ -255,7 +255,7 @@ public partial class HomeManager : ManagerBase
 		ShowHelpWindow(kbn);
 
 		// 見たフラグを更新して戻す
-		PlayerPrefs.SetInt("OpenTheDoor1_tutorial", historyValue | judgeValue);
+		PlayerPrefs.SetInt(CommonFunction.C_SaveKey_Tutorial, historyValue | judgeValue);
 		// Saves straight away so the seen flag survives even if the app quits before the next
 		// save.
 		PlayerPrefs.Save();

@@ -636,7 +636,7 @@ public partial class HomeManager : ManagerBase
                 this.myBgmManager.FeedOutPlay(CommonFunction.BgmNo.title, 1.0f);
                 //　ちょっと燃える演出（話しかけを禁止しておく）
                 CommonManager.IsBusy = true;
-                this.ChangeScene("scnHome", "scnEnding");
+                this.ChangeScene(CommonFunction.C_SceneName_Home, CommonFunction.C_SceneName_Ending);
                 return;
             }
             else if (CommonManager.isFirstPlaying)
@@ -657,7 +657,7 @@ public partial class HomeManager : ManagerBase
                     this.myBgmManager.FeedOutPlay(CommonFunction.BgmNo.title, 1.0f);
                     //　ちょっと燃える演出（話しかけを禁止しておく）
                     CommonManager.IsBusy = true;
-                    this.ChangeScene("scnHome", "scnEnding");
+                    this.ChangeScene(CommonFunction.C_SceneName_Home, CommonFunction.C_SceneName_Ending);
                     return;
 
             }
@@ -1075,7 +1075,7 @@ public partial class HomeManager : ManagerBase
         {
             StopCoroutine(this.crnDelayDisplayString);
         }
-        this.crnDelayDisplayString = StartCoroutine(this.DelayDisplayString(0.08f, txtByShow, hxtByShow, recRSENARIO.Naiyo));
+        this.crnDelayDisplayString = StartCoroutine(this.DelayDisplayString(CommonFunction.C_TalkInterval, txtByShow, hxtByShow, recRSENARIO.Naiyo));
         return true;
     }
 

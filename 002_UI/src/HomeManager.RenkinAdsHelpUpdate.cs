@@ -742,7 +742,7 @@ public partial class HomeManager : ManagerBase
 	{
 		// No saved timestamp means an ad has never been watched, so the ad button is shown at
 		// once.
-		string strData = PlayerPrefs.GetString("OpenTheDoor1_date_ads");
+		string strData = PlayerPrefs.GetString(CommonFunction.C_SaveKey_AdsDt);
 		if (string.IsNullOrEmpty(strData))
 		{
 			objCommonControls.objInfo_Ads.SetActive(true);
@@ -756,7 +756,7 @@ public partial class HomeManager : ManagerBase
 			string strDate;
 			DateTime now = DateTime.Now;
 			strDate = now.ToString("yyyy-MM-dd-HH-mm-ss");
-			PlayerPrefs.SetString("OpenTheDoor1_date_ads", strDate);
+			PlayerPrefs.SetString(CommonFunction.C_SaveKey_AdsDt, strDate);
 			PlayerPrefs.Save();
 			crtnAds = StartCoroutine(SetAdsStatusRoutine());
 			return;
@@ -768,7 +768,7 @@ public partial class HomeManager : ManagerBase
 		
 		// The cooldown is 780 seconds (13 minutes). Until it ends, the check runs again every 60
 		// seconds.
-		if (nSec >= 780f)
+		if (nSec >= CommonFunction.C_Ads_CheckSecond)
 		{
 			objCommonControls.objInfo_Ads.SetActive(true);
 		}
@@ -850,7 +850,7 @@ public partial class HomeManager : ManagerBase
 			// The timestamp is saved only when a bonus is actually granted, which starts the
 			// 13-minute cooldown.
 			string strNowTime = DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss");
-			PlayerPrefs.SetString("OpenTheDoor1_date_ads", strNowTime);
+			PlayerPrefs.SetString(CommonFunction.C_SaveKey_AdsDt, strNowTime);
 			PlayerPrefs.Save();
 
 		objCommonControls.objInfo_Ads.SetActive(false);

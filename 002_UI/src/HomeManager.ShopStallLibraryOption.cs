@@ -1053,7 +1053,7 @@ public partial class HomeManager : ManagerBase
         // If reading the setting throws, the default of 0 leaves the effect toggle off.
         try
         {
-            skipEffect = PlayerPrefs.GetInt("OpenTheDoor1_option_effect");
+            skipEffect = PlayerPrefs.GetInt(CommonFunction.C_SaveKey_OptionEffect);
         }
         catch (Exception e)
         {
@@ -1080,12 +1080,12 @@ public partial class HomeManager : ManagerBase
         // the status record.
         if (objOptionControls.tglEffect.isOn)
         {
-            PlayerPrefs.SetInt("OpenTheDoor1_option_effect", 1);
+            PlayerPrefs.SetInt(CommonFunction.C_SaveKey_OptionEffect, 1);
             CommonManager.IsSkipEffect = true;
         }
         else
         {
-            PlayerPrefs.SetInt("OpenTheDoor1_option_effect", 0);
+            PlayerPrefs.SetInt(CommonFunction.C_SaveKey_OptionEffect, 0);
             CommonManager.IsSkipEffect = false;
         }
         PlayerPrefs.Save();

@@ -214,7 +214,7 @@ public partial class HomeManager : ManagerBase {
 		if (pauseStatus) {
 			if (CommonManager.myRealTime.Year != DateTime.MinValue.Year) {
 				string strSDate = GetNowDate().ToString("yyyy-MM-dd-HH-mm-ss");
-				PlayerPrefs.SetString("OpenTheDoor1_date", strSDate);
+				PlayerPrefs.SetString(CommonFunction.C_SaveKey_OutDt, strSDate);
 				PlayerPrefs.Save();
 			}
 			CommonManager.IsBeginAutoSum = false;
@@ -277,7 +277,7 @@ public partial class HomeManager : ManagerBase {
 		}
 
 		// 一時保存データを読込みます
-		string strSDate = PlayerPrefs.GetString("OpenTheDoor1_date");
+		string strSDate = PlayerPrefs.GetString(CommonFunction.C_SaveKey_OutDt);
 		if (string.IsNullOrEmpty(strSDate)) {
 			crtnAutoSum = null;
 			yield break;
@@ -290,7 +290,7 @@ public partial class HomeManager : ManagerBase {
 		// instead of failing again.
 		if (savedDt.Year == DateTime.MinValue.Year) {
 			string strNDate = GetNowDate().ToString("yyyy-MM-dd-HH-mm-ss");
-			PlayerPrefs.SetString("OpenTheDoor1_date", strNDate);
+			PlayerPrefs.SetString(CommonFunction.C_SaveKey_OutDt, strNDate);
 			PlayerPrefs.Save();
 			crtnAutoSum = null;
 			yield break;
@@ -613,7 +613,7 @@ public partial class HomeManager : ManagerBase {
 		if (!isManual) {
 			objCommonControls.objInfo_AutoBattle.SetActive(true);
 			string strSDate = GetNowDate().ToString("yyyy-MM-dd-HH-mm-ss");
-			PlayerPrefs.SetString("OpenTheDoor1_date", strSDate);
+			PlayerPrefs.SetString(CommonFunction.C_SaveKey_OutDt, strSDate);
 			PlayerPrefs.Save();
 		}
 

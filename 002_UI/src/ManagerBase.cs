@@ -32,10 +32,10 @@ public class ManagerBase : MonoBehaviour
     protected void AwakeBase()
     {
         // 共通を読み込んでいなければ、そのシーンを読み込んでリターン
-        if (!CommonFunction.IsSceneLoaded("scnCommon"))
+        if (!CommonFunction.IsSceneLoaded(CommonFunction.C_SceneName_Common))
         {
             // 共通シーンをロード
-            StartCoroutine(CommonFunction.LoadScene("scnCommon"));
+            StartCoroutine(CommonFunction.LoadScene(CommonFunction.C_SceneName_Common));
             return;
         }
     }
