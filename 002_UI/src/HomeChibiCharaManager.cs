@@ -25,12 +25,12 @@ public class HomeChibiCharaManager : ManagerBase
 
     private void Awake()
     {
-        base.AwakeBase();
+        AwakeBase();
     }
 
     private void Start()
     {
-        base.StartBase();
+        StartBase();
     }
 
     /// <summary>
@@ -40,15 +40,15 @@ public class HomeChibiCharaManager : ManagerBase
     public void Show(GameObject objBase)
     {
         Vector3 pos = new Vector3(objBase.transform.position.x, objBase.transform.position.y, objBase.transform.position.z);
-        base.gameObject.transform.SetParent(objBase.transform, true);
-        base.gameObject.transform.position = pos;
+        gameObject.transform.SetParent(objBase.transform, true);
+        gameObject.transform.position = pos;
         objBasePos = objBase;
-        base.gameObject.SetActive(true);
+        gameObject.SetActive(true);
     }
 
     public bool IsActive()
     {
-        return base.gameObject.activeSelf;
+        return gameObject.activeSelf;
     }
 
     /// <summary>
@@ -65,10 +65,10 @@ public class HomeChibiCharaManager : ManagerBase
         // scale change made elsewhere.
         if (!isInitialized)
         {
-            myScale = new Vector3(base.gameObject.transform.localScale.x, base.gameObject.transform.localScale.y, base.gameObject.transform.localScale.z);
+            myScale = new Vector3(gameObject.transform.localScale.x, gameObject.transform.localScale.y, gameObject.transform.localScale.z);
             isInitialized = true;
         }
-        base.gameObject.transform.localScale = new Vector3(myScale.x, myScale.y, myScale.z);
+        gameObject.transform.localScale = new Vector3(myScale.x, myScale.y, myScale.z);
         actionKbn = setActionKbn;
         // Every code shows the anchor again; only code 4 hides it, so leaving 4 always brings the
         // character back. A hop still running is stopped and the character put back on the anchor.
@@ -77,7 +77,7 @@ public class HomeChibiCharaManager : ManagerBase
         {
             StopCoroutine(jumpRoutine);
         }
-        base.gameObject.transform.position = objBasePos.transform.position;
+        gameObject.transform.position = objBasePos.transform.position;
         switch (actionKbn)
         {
             case (int)CommonFunction.ActionKbn.Wait:
@@ -111,17 +111,17 @@ public class HomeChibiCharaManager : ManagerBase
         {
             yield break;
         }
-        base.gameObject.transform.position += new Vector3(0f, 0.1f, 0f);
+        gameObject.transform.position += new Vector3(0f, 0.1f, 0f);
         yield return new WaitForSeconds(0.025f);
-        base.gameObject.transform.position += new Vector3(0f, 0.1f, 0f);
+        gameObject.transform.position += new Vector3(0f, 0.1f, 0f);
         yield return new WaitForSeconds(0.025f);
-        base.gameObject.transform.position += new Vector3(0f, 0.1f, 0f);
+        gameObject.transform.position += new Vector3(0f, 0.1f, 0f);
         yield return new WaitForSeconds(0.025f);
-        base.gameObject.transform.position += new Vector3(0f, -0.1f, 0f);
+        gameObject.transform.position += new Vector3(0f, -0.1f, 0f);
         yield return new WaitForSeconds(0.025f);
-        base.gameObject.transform.position += new Vector3(0f, -0.1f, 0f);
+        gameObject.transform.position += new Vector3(0f, -0.1f, 0f);
         yield return new WaitForSeconds(0.025f);
-        base.gameObject.transform.position += new Vector3(0f, -0.1f, 0f);
+        gameObject.transform.position += new Vector3(0f, -0.1f, 0f);
         yield return new WaitForSeconds(0.025f);
         yield return new WaitForSeconds(0.1f);
         yield return new WaitForSeconds(0.1f);
@@ -135,6 +135,6 @@ public class HomeChibiCharaManager : ManagerBase
 
     private void Update()
     {
-        base.UpdateBase();
+        UpdateBase();
     }
 }

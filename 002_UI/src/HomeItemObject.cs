@@ -75,12 +75,12 @@ public class HomeItemObject : ManagerBase
 
     private void Awake()
     {
-        base.AwakeBase();
+        AwakeBase();
     }
 
     private void Start()
     {
-        base.StartBase();
+        StartBase();
     }
 
     public void SetInitialData(HomeManager setManager, Sprite sprBg, Sprite sprIconBase, Sprite sprSold)
@@ -280,7 +280,7 @@ public class HomeItemObject : ManagerBase
     /// </summary>
     public void ReShowData()
     {
-        if (!base.gameObject.activeSelf || myData == null)
+        if (!gameObject.activeSelf || myData == null)
         {
             return;
         }
@@ -499,7 +499,7 @@ public class HomeItemObject : ManagerBase
                 txtHoldNum.text = string.Empty;
                 break;
         }
-        base.gameObject.SetActive(true);
+        gameObject.SetActive(true);
     }
 
     /// <summary>

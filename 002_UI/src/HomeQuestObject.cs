@@ -34,12 +34,12 @@ public class HomeQuestObject : ManagerBase
 
     private void Awake()
     {
-        base.AwakeBase();
+        AwakeBase();
     }
 
     private void Start()
     {
-        base.StartBase();
+        StartBase();
     }
 
     /// <summary>
@@ -81,7 +81,7 @@ public class HomeQuestObject : ManagerBase
         txtName.text = useData.QuestName;
         txtClear.text = IsCleared ? "達成！" : string.Empty;
         SetBg(isMeActive);
-        base.gameObject.SetActive(true);
+        gameObject.SetActive(true);
     }
 
     /// <summary>
